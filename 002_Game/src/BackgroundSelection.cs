@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 using UnityEngine;
 
 [Serializable]

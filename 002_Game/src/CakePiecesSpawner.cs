@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 
 public class CakePiecesSpawner : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 using UnityEngine;
 using UnityEngine.UI;
 

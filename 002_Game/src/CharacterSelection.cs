@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Spine.Unity;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Rendering;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 
 public class ClickableArea : MonoBehaviour, IPointerDownHandler
 {

@@ -30,5 +30,5 @@ public class CakeSequence
     [SerializeField]
     public int duration = 0;
     [SerializeField]
-    public CakePiece.Direction direction = CakePiece.Direction.None;
+    public CakePiece.Direction direction = CakePiece.Direction.undefined;
 }

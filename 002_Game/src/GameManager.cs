@@ -4,7 +4,7 @@ using System.Linq;
 using System;
 using Renrebex.Game;
 using Spine.Unity;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 using TMPro;
 using Object = UnityEngine.Object;
 using UnityEngine;

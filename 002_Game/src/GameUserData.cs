@@ -95,7 +95,7 @@ public static class GameUserData
         // the editor or without a native interface, so the current state is left untouched.
         if (userData == null)
         {
-            QuadaTix.Framework.DebugPrint.Print(">>> Data is null NOT Loaded: " + userDataJson);
+            TinyRoar.Framework.DebugPrint.Print(">>> Data is null NOT Loaded: " + userDataJson);
             return;
         }
 

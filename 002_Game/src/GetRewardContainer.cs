@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 using System;
 
 /// <summary>
@@ -51,13 +51,13 @@ public class GetRewardContainer : MonoBehaviour
                 {
                     // Random.Range with ints excludes the maximum, so the clip name ends in
                     // "Happy01" to "Happy04", e.g. name + "Happy0" + 3 gives "...Happy03".
-                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), QuadaTix.Framework.SoundManager.SoundType.Soundeffect);
+                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), TinyRoar.Framework.SoundManager.SoundType.Soundeffect);
                 }
                 break;
             case RewardType.Clothes:
                 if (SoundManager.Instance.AllowSoundeffect)
                 {
-                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), QuadaTix.Framework.SoundManager.SoundType.Soundeffect);
+                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), TinyRoar.Framework.SoundManager.SoundType.Soundeffect);
                 }
                 break;
             case RewardType.Background:
@@ -105,7 +105,7 @@ public class GetRewardContainer : MonoBehaviour
             // to 4, never 0.
             reward = new Reward();
             reward.rewardType = RewardType.Character;
-            reward.characterId = (CharactersType)UnityEngine.Random.Range(1, 5);
+            reward.characterId = (GameCharacter)UnityEngine.Random.Range(1, 5);
         }
 
         // Both visuals are hidden here so that SaveReward can show only the one matching the

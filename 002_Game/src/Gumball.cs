@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Spine.Unity;
 using UnityEngine.UI;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 
 public class Gumball : MonoBehaviour
 {

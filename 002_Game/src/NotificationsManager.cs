@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 
 /// <summary>
 /// This class controls the way the notifications are created, updated and saves them

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Spine;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 
 /// <summary>                                                                                   
 /// This script enables the player to jump up constantly                                             

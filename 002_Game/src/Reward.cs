@@ -5,7 +5,7 @@ public class Reward
 {
     public Sprite rewardIcon;
     public RewardType rewardType;
-    public CharactersType characterId;
+    public GameCharacter characterId;
     public int clothesId;
     public int backgroundId;
     public int powerUpId;

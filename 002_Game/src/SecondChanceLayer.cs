@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using QuadaTix.Framework;
+using TinyRoar.Framework;
 
 public class SecondChanceLayer : MonoBehaviour
 {

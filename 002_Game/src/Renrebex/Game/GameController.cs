@@ -20,6 +20,7 @@ namespace Renrebex.Game
 
         public void OpenSettings()
         {
+            SceneManager.LoadScene("Settings");
         }
         public void OpenNews()
         {

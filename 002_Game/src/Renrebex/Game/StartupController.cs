@@ -1,4 +1,3 @@
-using Renrebex.Sdk.NativeInterface;
 using TinyRoar.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
