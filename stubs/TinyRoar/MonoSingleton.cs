@@ -7,22 +7,19 @@ namespace TinyRoar.Framework
 	public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		private static T _instance;
-		private static int _generation;
 
 		public static T Instance
 		{
 			get
 			{
 				// A destroyed component counts as null (Unity null rules), so it is looked up again.
-				if (!_instance || _generation != Host.Generation)
+				if (!_instance)
 				{
 					_instance = FindObjectOfType<T>(true);
 					if (!_instance)
 					{
 						_instance = new GameObject(typeof(T).Name).AddComponent<T>();
 					}
-
-					_generation = Host.Generation;
 				}
 
 				return _instance;

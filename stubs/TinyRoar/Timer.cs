@@ -16,12 +16,10 @@ namespace TinyRoar.Framework
 		}
 
 		private readonly List<Entry> _entries = new List<Entry>();
-		private readonly int _generation;
 		private int _lastId;
 
 		public Timer()
 		{
-			_generation = Host.Generation;
 			Host.FrameUpdate += OnFrameUpdate;
 		}
 
@@ -42,13 +40,6 @@ namespace TinyRoar.Framework
 
 		private void OnFrameUpdate()
 		{
-			// A timer of an earlier host run stops listening.
-			if (_generation != Host.Generation)
-			{
-				Host.FrameUpdate -= OnFrameUpdate;
-				return;
-			}
-
 			// A copy, as actions may add or stop timers.
 			foreach (Entry entry in _entries.ToArray())
 			{

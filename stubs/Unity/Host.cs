@@ -107,6 +107,7 @@ namespace UnityEngine
 			Time.Reset();
 			Physics2D.Reset();
 			PlayerPrefs.Reload();
+			Native.NativePlugin.Reset();
 			FrameCount = 0;
 			fixedAccumulator = 0;
 			ActiveScene = string.Empty;
