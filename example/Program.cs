@@ -38,7 +38,7 @@ public static class Program
 					Host.Run(float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s : 1f);
 					break;
 				case "tap":
-					Console.WriteLine(Host.Tap(GameObject.Find(arg)) ? "[host] tapped " + arg : "[host] no active object to tap: " + arg);
+					Console.WriteLine(Host.Tap(Find(arg)) ? "[host] tapped " + arg : "[host] no active object to tap: " + arg);
 					Host.Step();
 					break;
 				case "state":
@@ -64,6 +64,15 @@ public static class Program
 		return 0;
 	}
 
+	/// <summary>The active object of that name; NAME#N is the N-th of several (toggles made from one prefab).</summary>
+	public static GameObject Find(string name)
+	{
+		int hash = name.LastIndexOf('#');
+		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int index)) return GameObject.Find(name);
+		string n = name.Substring(0, hash);
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == n).Skip(index).FirstOrDefault();
+	}
+
 	/// <summary>Scene, gameplay status, shown layers, score, high score, coins and the texts on screen.</summary>
 	public static string State()
 	{
@@ -73,9 +82,16 @@ public static class Program
 			.Concat(UnityEngine.Object.FindObjectsOfType<TMP_Text>().Select(t => (t.name, t.text)))
 			.Where(t => !string.IsNullOrEmpty(t.text))
 			.Select(t => $"{t.name}={t.text}");
+		int locks = 0;
+		var toggles = UnityEngine.Object.FindObjectsOfType<Toggle>().GroupBy(t => t.name)
+			.SelectMany(g => g.Select((t, i) => $"{t.name}#{i}{(t.isOn ? " on" : "")}{(t.interactable ? "" : $" locked (LockButton#{locks++})")}")).ToList();
+		var badges = UnityEngine.Object.FindObjectsOfType<Transform>()
+			.Where(t => new[] { "Badge", "Notifier", "Notification", "Notifications" }.Contains(t.name)).Select(t => t.parent.name);
 		return $"[state] scene: {Host.ActiveScene}, status: {Events.Instance.GameplayStatus}, time: {Time.time:F2}\n" +
 			$"[state] layers shown: {string.Join(", ", layers)}\n" +
 			(gm ? $"[state] score: {gm.currentScore}, high score: {gm.highScore}, coins: {gm.currentCoins}, round coins: {gm.currentCoinsPerRound}\n" : "") +
-			$"[state] texts: {string.Join(", ", texts)}";
+			$"[state] texts: {string.Join(", ", texts)}" +
+			(toggles.Any() ? $"\n[state] toggles: {string.Join(", ", toggles)}" : "") +
+			(badges.Any() ? $"\n[state] badges on: {string.Join(", ", badges)}" : "");
 	}
 }

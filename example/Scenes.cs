@@ -24,6 +24,8 @@ public static partial class Scenes
 	/// <summary>Unity's part before the first frame: player settings, then the first scene.</summary>
 	public static void Launch(bool editor, string dataPath, bool autoJump)
 	{
+		// The game's scripts are loaded before the engine starts them.
+		_ = typeof(GameManager);
 		Host.Reset();
 		Host.DataPath = dataPath;
 		Application.isEditor = editor;
@@ -209,14 +211,14 @@ public static partial class Scenes
 		var explosion = Effect("CakeExplosion");
 		var pushed = Host.CreatePrefab("PushedCake");
 		pushed.layer = LayerMask.NameToLayer("PushedCake");
-		SpriteOn(pushed, 0.8f, 0.3f);
+		SpriteOn(pushed, 0.7f, 0.3f);
 		pushed.Add<Rigidbody2D>().gravityScale = 1f;
 		pushed.Add<BoxCollider2D>().isTrigger = true;
 		var after = pushed.Add<DestroyAfter>();
 		after.seconds = 2f;
 		after.explosionParticleEffect = explosion;
 
-		spawner.cakePiecesPrefabsObj = Many(3, i => CakePrefab("CakePiece" + i, 0.8f, 0.3f, PowerUps.None, false, explosion, pushed));
+		spawner.cakePiecesPrefabsObj = Many(3, i => CakePrefab("CakePiece" + i, 0.7f, 0.3f, PowerUps.None, false, explosion, pushed));
 		spawner.specialObjectInvincibilityObj = CakePrefab("HelmetPickup", 0.4f, 0.4f, PowerUps.Invincibility, true, explosion, null);
 		spawner.specialObjectSuperJumpObj = CakePrefab("RocketPickup", 0.4f, 0.4f, PowerUps.SuperJump, true, explosion, null);
 

@@ -118,7 +118,8 @@ namespace Native
 
 		public static void SetSplashProgress(int progress)
 		{
-			if (progress == _splashProgress)
+			// The bar moves in tens on screen.
+			if (progress / 10 == _splashProgress / 10 && _splashProgress >= 0)
 			{
 				return;
 			}

@@ -91,6 +91,31 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
+		static Dictionary<FieldInfo, object> statics;
+
+		/// <summary>
+		/// What a new player process (Unity's domain reload) gives the scripts: their static fields as
+		/// they were before the first run. The script assemblies are the loaded ones with MonoBehaviours.
+		/// </summary>
+		static void ReloadScriptStatics()
+		{
+			if (statics == null)
+			{
+				statics = new Dictionary<FieldInfo, object>();
+				var scripts = AppDomain.CurrentDomain.GetAssemblies()
+					.Where(a => a != StubAssembly && !a.IsDynamic && a.GetTypes().Any(t => t.IsSubclassOf(typeof(MonoBehaviour))));
+				foreach (var type in scripts.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters))
+				{
+					RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+					foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!f.IsLiteral && !f.IsInitOnly) statics[f] = f.GetValue(null);
+					}
+				}
+			}
+			foreach (var pair in statics) pair.Key.SetValue(null, pair.Value);
+		}
+
 		/// <summary>Ends every object and state, for a fresh run in the same process.</summary>
 		public static void Reset()
 		{
@@ -104,6 +129,7 @@ namespace UnityEngine
 			sceneQueue.Clear();
 			builders.Clear();
 			FrameUpdate = null;
+			ReloadScriptStatics();
 			Time.Reset();
 			Physics2D.Reset();
 			PlayerPrefs.Reload();

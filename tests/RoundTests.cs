@@ -1,0 +1,261 @@
+using System.Collections.Generic;
+using System.Linq;
+using Native;
+using Spine.Unity;
+using TinyRoar.Framework;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Play;
+
+public class RoundTests
+{
+	[Fact]
+	public void J3_PlayStartsARoundWhoseCakesComeFromAlternatingSides()
+	{
+		Launch(autoJump: true);
+		Tap("Play");
+
+		Assert.True(Shown(Layer.Ingame));
+		Assert.All(Gm.bonusButtons, b => Assert.True(b.gameObject.activeSelf && !b.interactable && b.transform.Find("Text").GetComponent<Text>().text == "0"));
+		Host.Run(1f);
+		Assert.False(Shown(Layer.Main));
+		Assert.Equal(GameplayStatus.Game, Status);
+		Assert.Equal(0, Gm.currentScore);
+
+		var sides = new List<CakePiece.Direction>();
+		Until(() =>
+		{
+			var last = Spawner.lastSpawnedCakePieceObj?.GetComponent<CakePiece>();
+			if (last && last.spawnedNumber == sides.Count)
+			{
+				sides.Add(last.currentDirection);
+				Assert.InRange(last.speed, 2.2f, 2.62f);
+			}
+			return sides.Count == 3;
+		}, 20f, "three cakes");
+		Assert.Equal(new[] { CakePiece.Direction.left, CakePiece.Direction.right, CakePiece.Direction.left }, sides);
+	}
+
+	[Fact]
+	public void J4_ATimedTapLandsOnTheCakeForAPerfectLandingAndAHighScore()
+	{
+		Launch();
+		StartRound();
+		Until(() => Spawner.lastSpawnedCakePieceObj && Mathf.Abs(Spawner.lastSpawnedCakePieceObj.transform.position.x) < 2f, 10f, "a cake close enough");
+		Tap("ClickableArea");
+
+		Until(() => Gm.currentScore == 1 && PlayerJump.grounded, 3f, "the landing");
+		var cake = Spawner.fixedCakesContainer.GetChild(0);
+		Assert.True(cake.GetComponent<CakePiece>().reachedDestination, "centred: a perfect landing");
+		Assert.True(cake.Find("Perfect").gameObject.activeSelf);
+		Until(() => Gm.currentCoins == 21, 2f, "the perfect landing's coin");
+		Assert.Equal(1, Gm.currentCoinsPerRound);
+		Assert.Equal(1, Gm.highScore);
+		Assert.Equal("1", Gm.highScoreText.text);
+		Assert.False(Player.pushed);
+	}
+
+	[Fact]
+	public void J5_TheFirstCakeStopsForTheTutorialUntilATap()
+	{
+		Launch(tutorialShown: false);
+		StartRound();
+		var tutorial = GameObject.Find("Ingame").transform.Find("Container/Tutorial").gameObject;
+		Until(() => tutorial.activeSelf, 10f, "the tutorial");
+
+		Assert.Equal(GameplayStatus.Menu, Status);
+		Assert.False(Player.pushed, "the cake stopped before it touched the player");
+		Assert.Equal(1, PlayerPrefs.GetInt("CakeJump_TutorialShowned"));
+		Host.Run(1f);
+		Assert.InRange(Mathf.Abs(Spawner.lastSpawnedCakePieceObj.transform.position.x), 0.7f, 1f);
+
+		Tap("ClickableArea");
+		Assert.False(tutorial.activeSelf);
+		Assert.Equal(GameplayStatus.Game, Status);
+		Until(() => Gm.currentScore == 1, 3f, "the landing after the tutorial tap");
+		Assert.False(ClickableArea.clickDisabled);
+	}
+
+	[Fact]
+	public void J6_AHitEndsInGameOverWithTheStateCommittedAndTheStackReset()
+	{
+		Launch();
+		StartRound();
+		Until(() => Player.pushed, 20f, "the hit");
+
+		Assert.Equal(GameplayStatus.Menu, Status);
+		Assert.True(Shown(Layer.SecondChance), "a video is loaded and the chance is left");
+		Until(() => Shown(Layer.GameOver), 8f, "the game over screen once the heart ran out");
+		Assert.False(Gm.secondChanceAvailable);
+		Host.Run(1f);
+		Assert.Equal(1, Gm.currentGameOverCounter);
+		Assert.Contains("\"c\":20", NativePlugin.ReadUserState());
+		Assert.Equal(0, Spawner.fixedCakesContainer.childCount + Spawner.movingCakesContainer.childCount);
+		Assert.Equal(Player.startPosition.y, Player.transform.position.y, 3);
+		Assert.Contains("[native] interstitial", Output);
+		Assert.True(NativePlugin.RewardedVideoLoaded, "fetched again");
+	}
+
+	[Fact]
+	public void J7_AWatchedVideoContinuesAboveTheStackAndAnEarlyCloseEndsTheGame()
+	{
+		Launch(autoJump: true);
+		StartRound();
+		ClimbTo(2);
+		GetHit();
+		Until(() => Shown(Layer.SecondChance), 2f, "the second chance");
+		int stack = Spawner.fixedCakesContainer.childCount;
+		float top = Enumerable.Range(0, stack).Max(i => Spawner.fixedCakesContainer.GetChild(i).position.y);
+
+		Tap("SecondChanceVideoButton");
+		Until(() => Status == GameplayStatus.Game, 8f, "the continue after the video and the countdown");
+		Assert.Contains("CONTINUE GAME", Output);
+		Assert.Equal(stack, Spawner.fixedCakesContainer.childCount);
+		Assert.True(Player.transform.position.y > top);
+		Assert.Equal(2, Gm.currentScore);
+
+		GetHit();
+		Until(() => Shown(Layer.SecondChance), 2f, "the second chance again");
+		Tap("SecondChanceVideoButton");
+		Host.Run(1f);
+		NativePlugin.CloseVideoEarly();
+		Until(() => Shown(Layer.GameOver), 3f, "game over after a video closed early");
+	}
+
+	[Fact]
+	public void J8_DoubleCoinsAddsTheRoundsCoinsOnceMoreOrEndsTheGameWhenTheHeartRunsOut()
+	{
+		Launch(autoJump: true);
+		StartRound();
+		Until(() => Gm.currentCoinsPerRound >= 2, 60f, "two perfect landings");
+		GetHit();
+		Until(() => Shown(Layer.DoubleCoins), 10f, "the double coins offer after the second chance");
+		int coins = Gm.currentCoins, round = Gm.currentCoinsPerRound;
+
+		Tap("DoubleCoinsVideoButton");
+		Until(() => Shown(Layer.DoubleCoinReward), 5f, "the reward");
+		Assert.Equal(coins + round, Gm.currentCoins);
+		Assert.Equal((2 * round).ToString(), Gm.doubleCoinsRewardText.text);
+		Tap("CollectButton");
+		Until(() => Shown(Layer.GameOver), 3f, "game over");
+
+		Tap("ReplayButton");
+		Spawner.autoJump = true;
+		Until(() => Gm.currentCoinsPerRound >= 1, 60f, "a perfect landing");
+		GetHit();
+		Until(() => Shown(Layer.DoubleCoins), 10f, "the offer");
+		Until(() => Shown(Layer.GameOver), 7f, "game over when the heart ran out");
+		Assert.False(Shown(Layer.DoubleCoins));
+	}
+
+	[Fact]
+	public void J9_ARocketFliesUpTheStackAndAHelmetTakesOneHit()
+	{
+		Launch(autoJump: true);
+		StartRound();
+		ClimbTo(1);
+		int score = Gm.currentScore;
+		Object.Instantiate(Spawner.specialObjectSuperJumpObj, Player.transform.position + Vector3.up, Quaternion.identity, Spawner.powerUpsContainer);
+		Until(() => PlayerJump.superJumping, 1f, "the rocket pickup");
+		Assert.Equal(score + 5, Gm.currentScore);
+		Until(() => !PlayerJump.superJumping && PlayerJump.grounded, 10f, "the landing on the flight's cakes");
+		Assert.True(Spawner.fixedCakesContainer.childCount >= score + 5, "cakes spawned for the flight");
+		Until(() => Spawner._spawning, 1f, "spawning to resume");
+
+		Object.Instantiate(Spawner.specialObjectInvincibilityObj, Player.transform.position + Vector3.up, Quaternion.identity, Spawner.powerUpsContainer);
+		Until(() => Player.Invincible, 1f, "the helmet pickup");
+		Assert.Equal("ITEM_Helmet", Player.GetComponent<SkeletonAnimator>().Skeleton.Skin.Name);
+		Spawner.autoJump = false;
+		Player.GetComponent<CalcValues>().jumped = true;
+		Until(() => !Player.Invincible, 20f, "a cake to break the helmet");
+		Assert.True(Player.transform.Find("Helmet").gameObject.activeSelf, "the helmet breaks away");
+		Assert.False(Player.pushed);
+		Assert.Equal(GameplayStatus.Game, Status);
+		Assert.Equal("default", Player.GetComponent<SkeletonAnimator>().Skeleton.Skin.Name);
+		Until(() => Player.pushed, 20f, "the next hit, without a helmet");
+	}
+
+	[Fact]
+	public void J10_BoughtPowerUpsAreSpentAtTheStartOfARound()
+	{
+		Launch(editor: true);
+		Tap("Play");
+		Assert.All(Gm.bonusButtons, b => Assert.False(b.interactable));
+
+		Launch(editor: true);
+		Tap("DebugButton");
+		Tap("Play");
+		Assert.All(Gm.bonusButtons, b => Assert.True(b.interactable));
+		Tap("RocketButton");
+		Tap("HelmetButton");
+		Tap("DoubleCoinsButton");
+		Assert.Equal(9, Gm.rocketPowerUpCount);
+		Assert.Equal(9, PlayerPrefs.GetInt("CakeJump_PowerUpOne"));
+		Assert.Equal(9, PlayerPrefs.GetInt("CakeJump_PowerUpThree"));
+		Assert.Equal("9", Gm.bonusButtons[1].transform.Find("Text").GetComponent<Text>().text);
+		Assert.False(Gm.bonusButtons[0].gameObject.activeSelf);
+		Assert.True(Player.Invincible, "the helmet at once");
+		Assert.True(Gm.doubleCoinsEnabled);
+		Assert.False(PlayerJump.superJumping, "the rocket waits for the countdown");
+		Until(() => PlayerJump.superJumping, 2f, "the rocket after the countdown");
+		Assert.Equal(3, Gm.currentScore);
+	}
+
+	[Fact]
+	public void J11_PauseFreezesTheRoundAndResumeCountsDownBackIntoIt()
+	{
+		Launch();
+		StartRound();
+		Tap("PauseButton");
+
+		Assert.True(Shown(Layer.Pause));
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(GameplayStatus.Menu, Status);
+		Assert.Equal(0f, Player.GetComponent<Rigidbody2D>().gravityScale);
+		Tap("ResumeButton");
+		Assert.False(Shown(Layer.Pause));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(GameplayStatus.Menu, Status);
+		Until(() => Status == GameplayStatus.Game, 1.5f, "the countdown after the pause");
+		Assert.Equal(Player.gravityScale, Player.GetComponent<Rigidbody2D>().gravityScale);
+
+		Host.SetApplicationPause(true);
+		Assert.True(Shown(Layer.Pause));
+		Assert.Equal(GameplayStatus.Menu, Status);
+		Host.SetApplicationPause(false);
+		Assert.True(Shown(Layer.Pause));
+	}
+
+	[Fact]
+	public void J12_ReplayStartsANewRound()
+	{
+		Launch();
+		StartRound();
+		Gm.secondChanceAvailable = false;
+		Until(() => Shown(Layer.GameOver), 20f, "game over");
+		Host.Run(1f);
+
+		Tap("ReplayButton");
+		Assert.False(Shown(Layer.GameOver));
+		Assert.True(Shown(Layer.Ingame));
+		Assert.True(Gm.secondChanceAvailable);
+		Until(() => Spawner.lastSpawnedCakePieceObj && Spawner.movingCakesContainer.childCount == 1, 10f, "cakes of the new round");
+		Assert.Equal(GameplayStatus.Game, Status);
+	}
+
+	[Fact]
+	public void J21_DebugHelpersUnlockEverythingAndAutoJumpClimbs()
+	{
+		Launch(autoJump: true);
+		Tap("DebugButton");
+
+		Assert.Equal(9999, Gm.currentCoins);
+		Assert.Equal(10, Gm.helmetPowerUpCount);
+		Assert.True(Gm.unlockedCharacters.All(c => c.unlocked && c.availableClothes.All(k => k.unlocked)));
+		Assert.True(Gm.unlockedBackgrounds.All(b => b.unlocked));
+		StartRound();
+		ClimbTo(3);
+		Assert.Equal(3, Spawner.fixedCakesContainer.childCount);
+	}
+}
