@@ -149,6 +149,15 @@ public class RoundTests
 		Assert.False(Shown(Layer.DoubleCoins));
 	}
 
+	/// <summary>The spawner sends a pickup (its Inspector's force flag); a tap jumps into its path.</summary>
+	static void CatchPickup(float helmetVsRocketRatio)
+	{
+		Gm.gameData.difficultiesList[0].HelmetVsRocketRatio = helmetVsRocketRatio;
+		Spawner.forceSpawnSpecialObject = true;
+		Until(() => Spawner.powerUpsContainer.childCount == 1 && Mathf.Abs(Spawner.powerUpsContainer.GetChild(0).position.x) < 1f, 10f, "a pickup close to the player");
+		Tap("ClickableArea");
+	}
+
 	[Fact]
 	public void J9_ARocketFliesUpTheStackAndAHelmetTakesOneHit()
 	{
@@ -156,14 +165,14 @@ public class RoundTests
 		StartRound();
 		ClimbTo(1);
 		int score = Gm.currentScore;
-		Object.Instantiate(Spawner.specialObjectSuperJumpObj, Player.transform.position + Vector3.up, Quaternion.identity, Spawner.powerUpsContainer);
+		CatchPickup(101);
 		Until(() => PlayerJump.superJumping, 1f, "the rocket pickup");
 		Assert.Equal(score + 5, Gm.currentScore);
 		Until(() => !PlayerJump.superJumping && PlayerJump.grounded, 10f, "the landing on the flight's cakes");
 		Assert.True(Spawner.fixedCakesContainer.childCount >= score + 5, "cakes spawned for the flight");
 		Until(() => Spawner._spawning, 1f, "spawning to resume");
 
-		Object.Instantiate(Spawner.specialObjectInvincibilityObj, Player.transform.position + Vector3.up, Quaternion.identity, Spawner.powerUpsContainer);
+		CatchPickup(0);
 		Until(() => Player.Invincible, 1f, "the helmet pickup");
 		Assert.Equal("ITEM_Helmet", Player.GetComponent<SkeletonAnimator>().Skeleton.Skin.Name);
 		Spawner.autoJump = false;

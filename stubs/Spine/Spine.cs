@@ -18,24 +18,20 @@ namespace Spine
 	{
 		public Skin Skin { get; private set; }
 		public bool flipX;
-		public bool slotsInSetupPose;
 
 		public Skeleton(string skinName) { Skin = new Skin(skinName); }
 
-		public void SetSkin(string skinName)
-		{
-			Skin = new Skin(skinName);
-			slotsInSetupPose = false;
-		}
+		public void SetSkin(string skinName) => Skin = new Skin(skinName);
 
-		public void SetSlotsToSetupPose() => slotsInSetupPose = true;
+		/// <summary>Nothing is drawn, so the setup pose holds no state here.</summary>
+		public void SetSlotsToSetupPose() { }
 	}
 
 	public class TrackEntry
 	{
-		public string Animation { get; internal set; }
-		public bool Loop { get; internal set; }
-		public float Delay { get; internal set; }
+		public string Animation;
+		public bool Loop;
+		public float Delay;
 	}
 
 	public class AnimationState
@@ -94,7 +90,7 @@ namespace Spine.Unity
 	}
 
 	/// <summary>Skeleton drawn as a UI graphic.</summary>
-	public class SkeletonGraphic : MaskableGraphic
+	public class SkeletonGraphic : Graphic
 	{
 		public SkeletonDataAsset skeletonDataAsset;
 		public string initialSkinName = "default";

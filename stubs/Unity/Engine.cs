@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = Host.FrameTime;
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount => Host.FrameCount;
 
 		internal static void Advance(float frame)
 		{
@@ -54,20 +53,12 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static string productName { get; set; } = "Game";
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isPlaying => true;
-		public static string persistentDataPath => Host.DataPath ?? Path.GetTempPath();
 	}
 
 	public static class Input
 	{
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 mousePosition { get; set; }
-	}
-
-	public static class Screen
-	{
-		public static int width { get; set; } = 1080;
-		public static int height { get; set; } = 1920;
 	}
 
 	/// <summary>Key-value store, saved as JSON in Host.DataPath/playerprefs.json (memory when null).</summary>
@@ -99,14 +90,10 @@ namespace UnityEngine
 		internal static void Reload() => values = null;
 
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => Values[key] = value;
-		public static void SetFloat(string key, float value) => Values[key] = value;
 		public static void SetString(string key, string value) => Values[key] = value;
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) => Values.Remove(key);
-		public static void DeleteAll() => Values.Clear();
 
 		public static void Save()
 		{
@@ -180,7 +167,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material material;
 		public int sortingOrder;
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -190,7 +176,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
 
 		/// <summary>Centred on the object; the size is the sprite's size in world units.</summary>
 		public override Bounds bounds => new Bounds(transform.position, sprite ? (Vector3)sprite.size : Vector3.zero);
@@ -206,7 +191,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		public Color color = Color.white;
 		public Material(Shader shader) { this.shader = shader; name = shader?.name; }
 	}
 
@@ -245,13 +229,12 @@ namespace UnityEngine
 	{
 		public float aspect = 9f / 16f;
 		public float fieldOfView = 60f;
-		public float orthographicSize = 5f;
 
 		public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
 
-		/// <summary>World units to pixels, centred on the camera, 100 pixels a unit.</summary>
+		/// <summary>World units to pixels from the camera's position, 100 pixels a unit.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 p) =>
-			new Vector3((p.x - transform.position.x) * 100f + Screen.width / 2f, (p.y - transform.position.y) * 100f + Screen.height / 2f, p.z);
+			new Vector3((p.x - transform.position.x) * 100f, (p.y - transform.position.y) * 100f, p.z);
 	}
 
 	public class ParticleSystem : Component
@@ -265,12 +248,10 @@ namespace UnityEngine
 
 		public float duration = 1f;
 		public float startLifetime = 1f;
-		[NonSerialized] float playedAt = -1f;
+		[NonSerialized] internal float playedAt = -1f;
 
 		public MainModule main => new MainModule { system = this };
-		public bool isPlaying => playedAt >= 0f && Time.time < playedAt + duration + startLifetime;
 		public void Play() => playedAt = Time.time;
-		public void Stop() => playedAt = -1f;
 	}
 
 	public class AudioClip : Object
@@ -288,15 +269,9 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool playOnAwake;
-		public bool mute;
-		[NonSerialized] float startedAt = -1f;
+		[NonSerialized] internal float startedAt = -1f;
 
-		public bool isPlaying => startedAt >= 0f && clip && (loop || Time.unscaledTime < startedAt + clip.length);
 		public void Play() => startedAt = Time.unscaledTime;
-		public void PlayDelayed(float delay) => startedAt = Time.unscaledTime + delay;
-		public void Stop() => startedAt = -1f;
-		public void PlayOneShot(AudioClip c) => Play();
 	}
 
 	public class Canvas : Behaviour
@@ -309,16 +284,10 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
 
-	public struct Scene
-	{
-		public string name;
-	}
-
 	public static class SceneManager
 	{
 		/// <summary>Loads at the end of the frame through the scene builder the host registered.</summary>
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Host.QueueScene(sceneName, mode);
-		public static Scene GetActiveScene() => new Scene { name = Host.ActiveScene };
 	}
 }
 

@@ -145,9 +145,6 @@ namespace UnityEngine
 
 		public static GameObject FindGameObjectWithTag(string tag) =>
 			Host.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Host.SceneObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
 	}
 
 	public class Component : Object
@@ -208,8 +205,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(this, routine, null);
 		public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(this, null, routine);
-		public void StopAllCoroutines() => Host.StopCoroutine(this, null, null);
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class ScriptableObject : Object
@@ -241,7 +236,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }

@@ -85,21 +85,12 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody => collider ? collider.attachedRigidbody : null;
-		public GameObject gameObject => collider ? collider.gameObject : null;
-		public Transform transform => collider ? collider.transform : null;
 	}
 
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
-		public float distance { get; internal set; }
-		public float fraction { get; internal set; }
-		public Transform transform => collider ? collider.transform : null;
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider;
 	}
 
 	public static class Physics2D
@@ -141,8 +132,8 @@ namespace UnityEngine
 					}
 					else
 					{
-						Host.SendMessage(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a }, false);
-						Host.SendMessage(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b }, false);
+						Host.SendMessage(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b }, false);
+						Host.SendMessage(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a }, false);
 					}
 				}
 			}
@@ -168,14 +159,7 @@ namespace UnityEngine
 				if (tMin < bestT)
 				{
 					bestT = tMin;
-					best = new RaycastHit2D
-					{
-						collider = c,
-						point = origin + dir * tMin,
-						normal = -dir,
-						distance = tMin,
-						fraction = float.IsInfinity(distance) ? 0f : tMin / distance,
-					};
+					best = new RaycastHit2D { collider = c, point = origin + dir * tMin };
 				}
 			}
 			return best;

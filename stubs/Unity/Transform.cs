@@ -34,8 +34,6 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-		public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
-		public void SetAsLastSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Add(this); } }
 
 		public Vector3 position
 		{
@@ -45,7 +43,6 @@ namespace UnityEngine
 
 		public Quaternion rotation { get => localRotation; set => localRotation = value; }
 		public Vector3 lossyScale => Vector3.one;
-		public Vector3 eulerAngles { get => Vector3.zero; set { } }
 
 		public void SetParent(Transform p) => SetParent(p, true);
 
@@ -77,12 +74,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t.parentValue) if (t == p) return true;
-			return false;
-		}
-
 		internal IEnumerable<T> FindInChildren<T>(bool includeInactive)
 		{
 			if (!includeInactive && !gameObject.activeInHierarchy) yield break;
@@ -104,10 +95,6 @@ namespace UnityEngine
 				foreach (var t in child.SelfAndDescendants()) yield return t;
 			}
 		}
-
-		public Vector3 TransformPoint(Vector3 p) => position + p;
-		public Vector3 InverseTransformPoint(Vector3 p) => p - position;
-		public void Translate(Vector3 d) => position += d;
 	}
 
 	/// <summary>UI transform: the anchored position is the local position's x and y.</summary>

@@ -22,8 +22,6 @@ namespace UnityEngine.Events
 		/// <summary>Host call: wires the event as the Inspector would (the target is remapped by Instantiate).</summary>
 		public void AddPersistentListener(Object target, string method, params object[] args) => persistent.Add((target, method, args));
 
-		public int GetPersistentEventCount() => persistent.Count;
-
 		internal UnityEventBase CloneWith(Dictionary<object, object> map)
 		{
 			var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
@@ -56,8 +54,6 @@ namespace UnityEngine.Events
 		[NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void RemoveListener(UnityAction call) => listeners.Remove(call);
-		public void RemoveAllListeners() => listeners.Clear();
 
 		public void Invoke()
 		{
@@ -76,8 +72,6 @@ namespace UnityEngine.Events
 		[NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-		public void RemoveAllListeners() => listeners.Clear();
 
 		public void Invoke(T0 arg)
 		{
@@ -95,7 +89,6 @@ namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
 	public class EventSystem : Behaviour
@@ -122,28 +115,20 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public Material material;
-		public bool raycastTarget = true;
-		public RectTransform rectTransform => transform as RectTransform;
 	}
 
-	public class MaskableGraphic : Graphic { }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = string.Empty;
-		public int fontSize = 14;
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-
 		public Sprite sprite;
-		public Type type;
 		public float fillAmount = 1f;
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		public Texture texture;
 	}
@@ -151,7 +136,6 @@ namespace UnityEngine.UI
 	public class Selectable : Behaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
 
 		public bool IsInteractable() => interactable && isActiveAndEnabled;
 	}
@@ -192,18 +176,14 @@ namespace UnityEngine.UI
 		public bool isOn
 		{
 			get => m_IsOn;
-			set => Set(value, true);
-		}
-
-		public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-		void Set(bool value, bool notify)
-		{
-			if (m_IsOn == value) return;
-			if (!value && m_Group != null && !m_Group.allowSwitchOff && m_Group.toggles.Contains(this) && !m_Group.switching) return;
-			m_IsOn = value;
-			if (value && m_Group != null) m_Group.NotifyToggleOn(this, notify);
-			if (notify) onValueChanged.Invoke(value);
+			set
+			{
+				if (m_IsOn == value) return;
+				if (!value && m_Group != null && !m_Group.allowSwitchOff && m_Group.toggles.Contains(this) && !m_Group.switching) return;
+				m_IsOn = value;
+				if (value && m_Group != null) m_Group.NotifyToggleOn(this);
+				onValueChanged.Invoke(value);
+			}
 		}
 
 		public void OnPointerClick(PointerEventData eventData)
@@ -220,23 +200,17 @@ namespace UnityEngine.UI
 		[NonSerialized] internal readonly List<Toggle> toggles = new List<Toggle>();
 		[NonSerialized] internal bool switching;
 
-		internal void NotifyToggleOn(Toggle on, bool notify = true)
+		internal void NotifyToggleOn(Toggle on)
 		{
 			switching = true;
 			try
 			{
 				foreach (var t in toggles.ToArray())
 				{
-					if (t != on && t.isOn)
-					{
-						if (notify) t.isOn = false;
-						else t.SetIsOnWithoutNotify(false);
-					}
+					if (t != on) t.isOn = false;
 				}
 			}
 			finally { switching = false; }
 		}
-
-		public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
 	}
 }
