@@ -225,8 +225,9 @@ public static partial class Scenes
 		var ribbon = Obj("HighScoreRibbon", go.transform);
 		var rc = new RuntimeAnimatorController("Ribbon");
 		rc.State("Idle", 1f, true);
+		rc.State("RibbonReset", 0.1f).Then("Idle");
 		rc.State("RibbonPlay", 1f);
-		rc.OnTrigger("Ribbon", "RibbonPlay").OnTrigger("Reset", "Idle");
+		rc.OnTrigger("Ribbon", "RibbonPlay").OnTrigger("Reset", "RibbonReset");
 		Animate(ribbon, rc);
 		ribbon.Add<RibbonAnimate>();
 		spawner.highScoreLineObj = ribbon;

@@ -237,20 +237,28 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void J12_ReplayStartsANewRound()
+	public void J12_AfterARecordReplayStartsANewRoundWithTheRibbonAtTheLastHighScore()
 	{
-		Launch();
+		Launch(autoJump: true);
 		StartRound();
+		ClimbTo(2);
 		Gm.secondChanceAvailable = false;
-		Until(() => Shown(Layer.GameOver), 20f, "game over");
+		GetHit();
+		Until(() => Shown(Layer.GameOver), 8f, "game over after the double coins offer");
+		Assert.True(GameObject.Find("Panel").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("FadeInNewHighscore"));
+		Assert.Contains("[native] leaderboard YOUR_ANDROID_LEADERBOARD_ID: score 2 submitted", Output);
 		Host.Run(1f);
 
 		Tap("ReplayButton");
 		Assert.False(Shown(Layer.GameOver));
 		Assert.True(Shown(Layer.Ingame));
 		Assert.True(Gm.secondChanceAvailable);
-		Until(() => Spawner.lastSpawnedCakePieceObj && Spawner.movingCakesContainer.childCount == 1, 10f, "cakes of the new round");
-		Assert.Equal(GameplayStatus.Game, Status);
+		var ribbon = Spawner.highScoreLineObj;
+		Assert.Equal(Spawner.GetCakeYPos(2), ribbon.transform.position.y, 3);
+		Spawner.autoJump = true;
+		Until(() => Gm.currentScore == 0, 2f, "the countdown's score reset");
+		ClimbTo(2);
+		Until(() => ribbon.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("RibbonPlay"), 1f, "the ribbon on passing the last high score");
 	}
 
 	[Fact]
@@ -266,5 +274,7 @@ public class RoundTests
 		StartRound();
 		ClimbTo(3);
 		Assert.Equal(3, Spawner.fixedCakesContainer.childCount);
+		Assert.True(Camera.main.transform.position.y > -0.7f, "the camera follows the stack up from -1");
+		Assert.NotEqual(60f, Camera.main.fieldOfView);
 	}
 }
