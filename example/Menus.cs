@@ -93,7 +93,9 @@ public static partial class Scenes
 		Button("FacebookButton", main.transform, Call(gm, "ShowFacebookPage"));
 		Button("RateButton", main.transform, Call(gm, "ShowRateThisApp"));
 		gm.removeAdsIAPButtonObj = Button("RemoveAdsButton", main.transform, Switch(global::Layer.Shop, UIAction.Show)).gameObject;
-		Button("DebugButton", main.transform, Call(gm, "UnlockEverything")).gameObject.Add<DisableIfRelease>();
+		var debug = Button("DebugButton", main.transform, Call(gm, "UnlockEverything")).gameObject;
+		debug.Add<DisableIfRelease>();
+		debug.Add<DebugView>();
 		var news = Button("NewsButton", main.transform, Call(controller, "OpenNews")).gameObject;
 		news.SetActive(false);
 		controller.newsButtonObject = new[] { news };

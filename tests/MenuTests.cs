@@ -215,6 +215,9 @@ public class MenuTests
 		}
 		Assert.False(SoundManager.Instance.AllowMusic);
 		Assert.Null(SoundManager.Instance.transform.Find("Audio: BGMMain"));
+		NativePlugin.MusicEnabled = true;
+		Host.Run(5.1f);
+		Assert.NotNull(SoundManager.Instance.transform.Find("Audio: BGMMain"));
 
 		GameObject.Find("NativeInterface").SendMessage("OnManualNewsReady", "/no/such/news.png");
 		Assert.False(news.activeSelf, "no image: no news buttons");
