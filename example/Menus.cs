@@ -80,9 +80,7 @@ public static partial class Scenes
 		var environment = menuCharacter.Add<SkeletonAnimator>();
 		environment.skeletonDataAsset = skeletons[0].skeletonDataAsset;
 		menuCharacter.Add<MeshRenderer>();
-		Ui("Play", main.transform).Add<Image>();
-		main.transform.Find("Play").gameObject.Add<Button>();
-		main.transform.Find("Play").gameObject.Add<PlayButton>();
+		Button("Play", main.transform).gameObject.Add<PlayButton>();
 		notifications.customizationButtonNotification = Badge(Button("CustomizeButton", main.transform, Switch(global::Layer.Main, UIAction.Hide), Switch(global::Layer.Customizing, UIAction.Show)).gameObject, NotificationPopup.NotificationButtonType.CustomizationButton);
 		notifications.backgroundsButtonNotification = Badge(Button("BackgroundsButton", main.transform, Switch(global::Layer.Main, UIAction.Hide), Switch(global::Layer.BackgroundSelection, UIAction.Show)).gameObject, NotificationPopup.NotificationButtonType.BackgroundsButton);
 		var gumballButton = Button("GumballButton", main.transform, Switch(global::Layer.Main, UIAction.Hide), Switch(global::Layer.Gumball, UIAction.Show));
@@ -232,22 +230,18 @@ public static partial class Scenes
 		var selected = Ui("Selected", go.transform, false);
 		var locked = Ui("Locked", go.transform);
 		Button("LockButton", locked.transform);
+		Component toggle = character ? go.Add<CharacterToggle>() : go.Add<BackgroundToggle>();
+		Set(toggle, "backgroundImage", image);
+		Set(toggle, "selectedGameObject", selected);
+		Set(toggle, "lockedGameObject", locked);
 		if (character)
 		{
-			var toggle = go.Add<CharacterToggle>();
 			Set(toggle, "skeletonGraphic", Ui("Skeleton", go.transform).Add<SkeletonGraphic>());
-			Set(toggle, "backgroundImage", image);
-			Set(toggle, "selectedGameObject", selected);
-			Set(toggle, "lockedGameObject", locked);
 			Set(toggle, "notificationGameObject", Ui("Notification", go.transform, false));
 			Set(toggle, "animation", "happy");
 		}
 		else
 		{
-			var toggle = go.Add<BackgroundToggle>();
-			Set(toggle, "backgroundImage", image);
-			Set(toggle, "selectedGameObject", selected);
-			Set(toggle, "lockedGameObject", locked);
 			Set(toggle, "notifications", Ui("Notifications", go.transform, false));
 		}
 		go.Add<Toggle>();

@@ -148,9 +148,11 @@ public static partial class Scenes
 		go.Add<CalcValues>();
 
 		var helmet = Obj("Helmet", go.transform, false);
-		Animate(helmet, Clips("Helmet", ("Idle", 1f), ("HelmetDestroyLeft", 0.5f), ("HelmetDestroyRight", 0.5f)));
-		helmet.GetComponent<Animator>().runtimeAnimatorController.states["HelmetDestroyLeft"].Event(0.5f, "DisableThisGameObject");
-		helmet.GetComponent<Animator>().runtimeAnimatorController.states["HelmetDestroyRight"].Event(0.5f, "DisableThisGameObject");
+		var hc = new RuntimeAnimatorController("Helmet");
+		hc.State("Idle", 1f);
+		hc.State("HelmetDestroyLeft", 0.5f).Event(0.5f, "DisableThisGameObject");
+		hc.State("HelmetDestroyRight", 0.5f).Event(0.5f, "DisableThisGameObject");
+		Animate(helmet, hc);
 		helmet.Add<DisableGameObject>();
 		Obj("Rocket", go.transform, false);
 

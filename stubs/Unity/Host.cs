@@ -483,9 +483,6 @@ namespace UnityEngine
 					case IEnumerator nested:
 						co.stack.Push(nested);
 						continue;
-					case Coroutine other:
-						co.waitingFor = other;
-						break;
 					case WaitForSeconds wait:
 						co.waitingFor = Time.time + wait.seconds;
 						break;
@@ -512,7 +509,6 @@ namespace UnityEngine
 				if (endOfFrame) ready = co.waitingFor == EndOfFrame;
 				else if (co.waitingFor == EndOfFrame || co.resumeFrame == FrameCount) ready = false;
 				else if (co.waitingFor is float due) ready = Time.time >= due - 1e-5f;
-				else if (co.waitingFor is Coroutine other) ready = other.done;
 				else ready = true;
 				if (!ready) continue;
 				Advance(co);
@@ -556,16 +552,7 @@ namespace UnityEngine
 		internal static T Clone<T>(T original, Transform parent, bool worldSpace, Vector3? position) where T : Object
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-			if (source == null)
-			{
-				var copy = (T)RuntimeHelpers.GetUninitializedObject(original.GetType());
-				var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				CopyFields(original, copy, map0);
-				copy.nameValue = original.nameValue + "(Clone)";
-				return copy;
-			}
-
+			GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject clone;
 			cloning++;

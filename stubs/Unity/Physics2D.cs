@@ -37,8 +37,6 @@ namespace UnityEngine
 			set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation;
 		}
 
-		public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-
 		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
 		{
 			if (isKinematic) return;
