@@ -151,7 +151,7 @@ namespace UnityEngine
 
 			foreach (var mb in Behaviours())
 			{
-				if (mb.started || !Alive(mb)) continue;
+				if (mb.started || !Alive(mb) || Doomed(mb)) continue;
 				mb.started = true;
 				Send(mb, "Start", null);
 			}
@@ -198,6 +198,14 @@ namespace UnityEngine
 		}
 
 		static bool Alive(MonoBehaviour mb) => mb && mb.enabledValue && mb.go.activeInHierarchy;
+
+		/// <summary>Destroyed before its first frame (as in Awake): Unity never starts it.</summary>
+		static bool Doomed(MonoBehaviour mb)
+		{
+			if (mb.destroyPending) return true;
+			for (var t = mb.transform; t != null; t = t.parent) if (t.gameObject.destroyPending) return true;
+			return false;
+		}
 
 		static List<MonoBehaviour> Behaviours()
 		{
