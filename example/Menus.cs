@@ -155,11 +155,11 @@ public static partial class Scenes
 		pause.Add<PauseGameToggle>();
 		var hidePause = pause.Add<DisableGameObject>();
 		Button("ResumeButton", pause.transform, Call(gm, "UnPauseGame"), Call(hidePause, "DisableThisGameObject"));
-		Button("RestartButton", pause.transform, Call(gm.mainCamera.GetComponent<CameraFollowPlayer>(), "RestartScene"));
+		Button("RestartButton", pause.transform, Switch(global::Layer.Ingame, UIAction.Hide), Call(gm.mainCamera.GetComponent<CameraFollowPlayer>(), "RestartScene"));
 
 		var second = Layer(global::Layer.SecondChance, canvas, false);
 		second.Add<SecondChanceLayer>().hearthImage = Heart(second);
-		Button("SecondChanceVideoButton", second.transform, Call(gm, "set_secondChance", true), Call(gm, "ShowRewardedVideo"));
+		Button("SecondChanceVideoButton", second.transform, Call(gm, "set_secondChance", true), Call(gm, "SetSecondChanceAvailability", false), Call(gm, "ShowRewardedVideo"));
 
 		var doubleCoins = Layer(global::Layer.DoubleCoins, canvas, false);
 		var dcl = doubleCoins.Add<DoubleCoinsLayer>();
@@ -190,7 +190,7 @@ public static partial class Scenes
 		notifications.clothSelectionLeftArrowButtonNotification = Badge(Button("ClothLeftArrow", customizing.transform).gameObject, NotificationPopup.NotificationButtonType.ClothSelectionLeftArrow);
 		notifications.clothSelectionRightArrowButtonNotification = Badge(Button("ClothRightArrow", customizing.transform).gameObject, NotificationPopup.NotificationButtonType.ClothSelectionRightArrow);
 		notifications.characterSelectionButtonNotification = Many(5, i =>
-			Badge(Button("CharacterTab" + i, customizing.transform).gameObject, NotificationPopup.NotificationButtonType.CharacterAndClothesButton, i));
+			Badge(Button("CharacterTab" + i, customizing.transform, Call(selection, "ShowCharacterSelected", i)).gameObject, NotificationPopup.NotificationButtonType.CharacterAndClothesButton, i));
 
 		var backgrounds = Layer(global::Layer.BackgroundSelection, canvas, false);
 		Animate(backgrounds, Clips("Backgrounds", ("Idle", 1f), ("FadeIn", 0.3f), ("FadeOutToMain", 0.16f)));
@@ -251,13 +251,16 @@ public static partial class Scenes
 	static void BuildGumball(GameManager gm, Transform canvas, GameController controller, SkeletonData[] skeletons)
 	{
 		var layer = Layer(global::Layer.Gumball, canvas, false);
-		Animate(layer, Clips("Gumball", ("Idle", 1f), ("FadeIn", 0.3f), ("FadeOut", 0.16f), ("Buy", 0.5f)));
+		// The capsule is hidden until a paid gumball's Buy clip brings it in.
+		var clips = Clips("Gumball", ("Idle", 1f), ("FadeIn", 0.3f), ("FadeOut", 0.16f), ("Buy", 0.5f));
+		clips.states["Buy"].Curve("Machine/Capsule", typeof(GameObject), "active", AnimationCurve.Constant(0, 0.5f, 1));
+		Animate(layer, clips);
 		var machine = Ui("Machine", layer.transform);
 		var hand = Ui("TutorialHand", machine.transform, false);
 		var one = Ui("GumballOne", machine.transform).Add<Image>();
 		var two = Ui("GumballTwo", machine.transform).Add<Image>();
 
-		var capsuleObj = Ui("Capsule", machine.transform);
+		var capsuleObj = Ui("Capsule", machine.transform, false);
 		capsuleObj.Add<Image>();
 		var button = capsuleObj.Add<Button>();
 		var gumball = capsuleObj.Add<Gumball>();

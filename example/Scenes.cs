@@ -119,7 +119,7 @@ public static partial class Scenes
 		var c = new RuntimeAnimatorController("Player");
 		c.State("PlayerIdle", 1f, true).Curve("FallingSound", typeof(GameObject), "active", AnimationCurve.Constant(0, 1, 0));
 		c.State("StartIdle", 1f, true);
-		c.State("PlayerJump", 0.4f).Then("PlayerFalling");
+		c.State("PlayerJump", 0.4f);
 		c.State("PlayerFalling", 1f, true);
 		c.State("Hit", 1f).Curve("FallingSound", typeof(GameObject), "active", AnimationCurve.Constant(0, 1, 1));
 		c.State("StaggerLeft", 1f, true);
