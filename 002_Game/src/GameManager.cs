@@ -1300,7 +1300,7 @@ public class GameManager : MonoBehaviour {
 
     public void DoubleLastRoundCoins()
     {
-        _currentCoins += currentCoinsPerRound;
+        currentCoins += currentCoinsPerRound;
     }
 
     public void DestroyAllMovingCakes()
