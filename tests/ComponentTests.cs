@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-public class ComponentTests
+public class ComponentTests : GameTest
 {
 	[Fact]
 	public void J22_TheWorldsSmallComponentsDriftPinAndSetUp()

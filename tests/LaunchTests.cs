@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-public class LaunchTests
+public class LaunchTests : GameTest
 {
 	[Fact]
 	public void J1_LaunchReportsTheSplashLoadsMainAndGameAndHidesTheSplash()

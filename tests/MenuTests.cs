@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-public class MenuTests
+public class MenuTests : GameTest
 {
 	const string RemoveAdsSku = "com.renrebex.talkingtomcakejump.removeads";
 
@@ -32,6 +32,7 @@ public class MenuTests
 	{
 		Launch();
 		Tap("GumballButton");
+		Assert.False(Host.Tap(GameObject.Find("Capsule")), "no capsule before paying");
 		Tap("PayButton");
 
 		Assert.Equal(10, Gm.currentCoins);
@@ -138,6 +139,9 @@ public class MenuTests
 		Tap("CharacterToggle(Clone)#" + character);
 		Assert.False(GameObject.Find("CharacterTab" + character).transform.Find("Badge").gameObject.activeSelf);
 		Assert.DoesNotContain("\"notificationId\":" + character, PlayerPrefs.GetString("CakeJump_Notifications"));
+		Gm.notificationsManager.AddNewClothOnCharacterNotification(0, 0);
+		Tap("CharacterTab0");
+		Assert.Empty(Gm.notificationsManager.GetWrapper().notificationsList);
 
 		Gm.notificationsManager.AddNewBackgroundNotification(1);
 		Gm.OnlySyncUserData();
@@ -256,6 +260,9 @@ public class MenuTests
 		Tap("CloseSettingsButton");
 		Assert.Equal("Game", Host.ActiveScene);
 		Host.Run(1f);
+		Tap("BackgroundsButton");
+		Tap("BackgroundToggle(Clone)#0");
+		Tap("BackgroundsBackButton");
 		StartRound();
 		Until(() => Spawner.movingCakesContainer.childCount == 1, 10f, "cakes in the game after the settings");
 	}

@@ -20,12 +20,22 @@ static class Play
 	/// <summary>Launch, then 2 s of frames: the Game scene is up. data null keeps saves in memory.</summary>
 	public static void Launch(bool editor = false, bool autoJump = false, bool tutorialShown = true, string data = null, int seed = 7)
 	{
+		EndRun();
 		output = new StringWriter();
 		Console.SetOut(output);
+		Console.SetError(output);
 		UnityEngine.Random.InitState(seed);
 		Scenes.Launch(editor, data, autoJump);
 		Host.Run(2f);
 		if (tutorialShown) Gm.SetTutorialAsShowned();
+	}
+
+	/// <summary>Ends the run: the host logs what a script throws as "[exception]", and a run that did fails its test.</summary>
+	public static void EndRun()
+	{
+		string run = output?.ToString() ?? "";
+		output = null;
+		Assert.DoesNotContain("[exception]", run);
 	}
 
 	public static void Tap(string name)
@@ -61,4 +71,10 @@ static class Play
 		Player.GetComponent<CalcValues>().jumped = true;
 		Until(() => Player.pushed, 20f, "a cake to hit the player");
 	}
+}
+
+/// <summary>A test that plays the game: it fails when its last run logged an exception.</summary>
+public abstract class GameTest : IDisposable
+{
+	public void Dispose() => Play.EndRun();
 }

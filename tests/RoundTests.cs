@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-public class RoundTests
+public class RoundTests : GameTest
 {
 	[Fact]
 	public void J3_PlayStartsARoundWhoseCakesComeFromAlternatingSides()
@@ -30,7 +30,7 @@ public class RoundTests
 			if (last && last.spawnedNumber == sides.Count)
 			{
 				sides.Add(last.currentDirection);
-				Assert.InRange(last.speed, 2.2f, 2.62f);
+				Assert.InRange(last.speed, 2.2f, 2.52f);
 			}
 			return sides.Count == 3;
 		}, 20f, "three cakes");
@@ -38,7 +38,7 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void J4_ATimedTapLandsOnTheCakeForAPerfectLandingAndAHighScore()
+	public void J4_TimedTapsLandPerfectlyOrOnTheEdgeAndRaiseTheHighScore()
 	{
 		Launch();
 		StartRound();
@@ -49,17 +49,25 @@ public class RoundTests
 		var cake = Spawner.fixedCakesContainer.GetChild(0);
 		Assert.True(cake.GetComponent<CakePiece>().reachedDestination, "centred: a perfect landing");
 		Assert.True(cake.Find("Perfect").gameObject.activeSelf);
-		Until(() => Gm.currentCoins == 21, 2f, "the perfect landing's coin");
+
+		// The next cake caught before it reaches the centre: the player staggers on its edge.
+		Until(() => Spawner.lastSpawnedCakePieceObj != cake.gameObject && Mathf.Abs(Spawner.lastSpawnedCakePieceObj.transform.position.x) < 2.55f, 10f, "the next cake, just in");
+		Tap("ClickableArea");
+		Until(() => Gm.currentScore == 2 && PlayerJump.grounded, 3f, "the edge landing");
+		var animator = Player.GetComponent<Animator>();
+		Assert.True(animator.GetBool("StaggerLeft") || animator.GetBool("StaggerRight"), "a stagger on the edge");
+		Assert.Equal(21, Gm.currentCoins);
 		Assert.Equal(1, Gm.currentCoinsPerRound);
-		Assert.Equal(1, Gm.highScore);
-		Assert.Equal("1", Gm.highScoreText.text);
+		Assert.Equal(2, Gm.highScore);
+		Assert.Equal("2", Gm.highScoreText.text);
 		Assert.False(Player.pushed);
 	}
 
 	[Fact]
 	public void J5_TheFirstCakeStopsForTheTutorialUntilATap()
 	{
-		Launch(tutorialShown: false);
+		// Seed 10 rolls a first cake near the top of the slow speeds, which stops closest to the player.
+		Launch(tutorialShown: false, seed: 10);
 		StartRound();
 		var tutorial = GameObject.Find("Ingame").transform.Find("Container/Tutorial").gameObject;
 		Until(() => tutorial.activeSelf, 10f, "the tutorial");
@@ -98,13 +106,22 @@ public class RoundTests
 	}
 
 	[Fact]
-	public void J7_AWatchedVideoContinuesAboveTheStackAndAnEarlyCloseEndsTheGame()
+	public void J7_AnEarlyClosedVideoEndsTheGameAndAWatchedOneContinuesOnceAboveTheStack()
 	{
 		Launch(autoJump: true);
 		StartRound();
-		ClimbTo(2);
 		GetHit();
 		Until(() => Shown(Layer.SecondChance), 2f, "the second chance");
+		Tap("SecondChanceVideoButton");
+		Host.Run(1f);
+		NativePlugin.CloseVideoEarly();
+		Until(() => Shown(Layer.GameOver), 3f, "game over after a video closed early");
+
+		Tap("ReplayButton");
+		Spawner.autoJump = true;
+		ClimbTo(2);
+		GetHit();
+		Until(() => Shown(Layer.SecondChance), 2f, "the second chance of the new round");
 		int stack = Spawner.fixedCakesContainer.childCount;
 		float top = Enumerable.Range(0, stack).Max(i => Spawner.fixedCakesContainer.GetChild(i).position.y);
 
@@ -116,11 +133,8 @@ public class RoundTests
 		Assert.Equal(2, Gm.currentScore);
 
 		GetHit();
-		Until(() => Shown(Layer.SecondChance), 2f, "the second chance again");
-		Tap("SecondChanceVideoButton");
-		Host.Run(1f);
-		NativePlugin.CloseVideoEarly();
-		Until(() => Shown(Layer.GameOver), 3f, "game over after a video closed early");
+		Until(() => Shown(Layer.DoubleCoins) || Shown(Layer.GameOver), 3f, "the end of the round, with its second chance used");
+		Assert.False(Shown(Layer.SecondChance));
 	}
 
 	[Fact]
@@ -136,6 +150,7 @@ public class RoundTests
 		Tap("DoubleCoinsVideoButton");
 		Until(() => Shown(Layer.DoubleCoinReward), 5f, "the reward");
 		Assert.Equal(coins + round, Gm.currentCoins);
+		Assert.Equal((coins + round).ToString(), Gm.coinsText.text);
 		Assert.Equal((2 * round).ToString(), Gm.doubleCoinsRewardText.text);
 		Tap("CollectButton");
 		Until(() => Shown(Layer.GameOver), 3f, "game over");
@@ -259,6 +274,10 @@ public class RoundTests
 		Until(() => Gm.currentScore == 0, 2f, "the countdown's score reset");
 		ClimbTo(2);
 		Until(() => ribbon.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("RibbonPlay"), 1f, "the ribbon on passing the last high score");
+
+		Tap("PauseButton");
+		Tap("RestartButton");
+		Until(() => Gm.currentScore == 0 && Gm.PauseButton.interactable, 2f, "the countdown of the round restarted from the pause");
 	}
 
 	[Fact]

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-public class RuleTests
+public class RuleTests : GameTest
 {
 	static List<Reward> Roll(int times)
 	{
