@@ -219,6 +219,9 @@ public class MenuTests : GameTest
 		}
 		Assert.False(SoundManager.Instance.AllowMusic);
 		Assert.Null(SoundManager.Instance.transform.Find("Audio: BGMMain"));
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Tap("LeaderboardButton");
+		Assert.Contains("[native] leaderboard YOUR_IOS_LEADERBOARD_ID shown", Output);
 		NativePlugin.MusicEnabled = true;
 		Host.Run(5.1f);
 		Assert.NotNull(SoundManager.Instance.transform.Find("Audio: BGMMain"));
@@ -260,6 +263,7 @@ public class MenuTests : GameTest
 		Tap("CloseSettingsButton");
 		Assert.Equal("Game", Host.ActiveScene);
 		Host.Run(1f);
+		Assert.Equal(1, PlayerPrefs.GetInt("CakeJump_GameSessionsCounter"));
 		Tap("BackgroundsButton");
 		Tap("BackgroundToggle(Clone)#0");
 		Tap("BackgroundsBackButton");

@@ -141,6 +141,7 @@ public class RoundTests : GameTest
 	public void J8_DoubleCoinsAddsTheRoundsCoinsOnceMoreOrEndsTheGameWhenTheHeartRunsOut()
 	{
 		Launch(autoJump: true);
+		Application.platform = RuntimePlatform.IPhonePlayer;
 		StartRound();
 		Until(() => Gm.currentCoinsPerRound >= 2, 60f, "two perfect landings");
 		GetHit();
@@ -154,6 +155,7 @@ public class RoundTests : GameTest
 		Assert.Equal((2 * round).ToString(), Gm.doubleCoinsRewardText.text);
 		Tap("CollectButton");
 		Until(() => Shown(Layer.GameOver), 3f, "game over");
+		Until(() => Output.Contains("[native] interstitial shown"), 3f, "the interstitial, which iOS holds while the coins are doubled");
 
 		Tap("ReplayButton");
 		Spawner.autoJump = true;

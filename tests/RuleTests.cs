@@ -149,5 +149,10 @@ public class RuleTests : GameTest
 		Assert.All(speeds.Skip(1).Zip(speeds), p => Assert.True(p.First - p.Second <= 1f, "at most the spawn timer faster than the last"));
 		var sides = cakes.Select(c => c.currentDirection == CakePiece.Direction.left ? "L" : "R");
 		Assert.Equal("LRLRLRLRLRRRLLL", string.Concat(sides));
+
+		// Past the last entry's threshold the difficulty stays at the last entry.
+		Spawner.spawnedCounter = 1000;
+		Until(() => Spawner.spawnedCounter >= 1003, 20f, "three more cakes");
+		Assert.Equal(Gm.gameData.difficultiesList.Count, Gm.currentDifficulty);
 	}
 }

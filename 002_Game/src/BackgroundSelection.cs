@@ -47,6 +47,7 @@ public class BackgroundSelection : MonoSingleton<BackgroundSelection>
 		{
 			Destroy(BackgroundContainer.GetChild(i).gameObject);
 		}
+		backgroundToggles.Clear();
 
 		// The init pass builds one toggle per background. Later reloads index the toggles by
 		// position, so both lists must stay the same length.

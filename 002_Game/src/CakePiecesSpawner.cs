@@ -199,8 +199,9 @@ public class CakePiecesSpawner : MonoBehaviour
     {
         int last = Mathf.Clamp(currentDifficulty - 1, 0, GameManager.instance.gameData.difficultiesList.Count - 1);
         // Difficulty rises by one step only, and only when the number of pieces spawned reaches
-        // the current entry's nextDifficulty threshold.
-        if (spawnedCounter >= GameManager.instance.gameData.difficultiesList[last].nextDifficulty)
+        // the current entry's nextDifficulty threshold. It stops at the last entry.
+        if (currentDifficulty < GameManager.instance.gameData.difficultiesList.Count
+            && spawnedCounter >= GameManager.instance.gameData.difficultiesList[last].nextDifficulty)
         {
             return currentDifficulty + 1;
         }

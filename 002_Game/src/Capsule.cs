@@ -47,6 +47,11 @@ public class Capsule : MonoBehaviour
 		Reset();
 	}
 
+	private void OnDestroy()
+	{
+		OnReset -= Reset;
+	}
+
 	private void Reset()
 	{
 		gumball.ShowAdsButton(false);

@@ -63,6 +63,7 @@ public class CharacterSelection : MonoBehaviour
         {
             Destroy(CharacterContainer.GetChild(i).gameObject);
         }
+        characterToggles.Clear();
 
         ReloadList(true);
     }

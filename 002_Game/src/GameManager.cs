@@ -146,7 +146,7 @@ public class GameManager : MonoBehaviour {
 
             if (!highScoreText)
             {
-                highScoreText = GameObject.Find("ScoreText").GetComponent<TextMeshProUGUI>();
+                highScoreText = GameObject.Find("HighScoreText").GetComponent<TextMeshProUGUI>();
             }
 
             _currentScore = value;
@@ -280,6 +280,7 @@ public class GameManager : MonoBehaviour {
         {
             //Then destroy this. This enforces our singleton pattern, meaning there can only ever be one instance of a GameManager.
             Destroy(gameObject);
+            return;
         }
 
         //Sets this to not be destroyed when reloading scene
@@ -1495,6 +1496,7 @@ public class GameManager : MonoBehaviour {
         mainCamera.GetComponent<CameraFollowPlayer>().ResetCameraPosition();
 
         currentGameOverCounter++;
+        PlayerPrefs.SetInt(Application.productName + "_GameOverCounter", currentGameOverCounter);
 
         /* Start loading ads for better performance */
         if (Main.NativeInterface)
@@ -1625,7 +1627,7 @@ public class GameManager : MonoBehaviour {
         if (Application.isEditor || !Main.NativeInterface) return;
 
         DebugPrint.Print(">>> ShowLeaderboard ");
-        Main.NativeInterface.Application.ShowLeaderboard(leaderboardIdAndroid);
+        Main.NativeInterface.Application.ShowLeaderboard(Application.platform == RuntimePlatform.IPhonePlayer ? leaderboardIdIOS : leaderboardIdAndroid);
     }
 
     public static void SubmitLeaderboardScore(int highScore)

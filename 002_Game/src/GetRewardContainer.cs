@@ -44,7 +44,7 @@ public class GetRewardContainer : MonoBehaviour
 
     private void PlaySound()
     {
-        switch (currentReward.rewardType)
+        switch (currentReward?.rewardType)
         {
             case RewardType.Character:
                 if (SoundManager.Instance.AllowSoundeffect)

@@ -382,7 +382,7 @@ public class PlayerJump : MonoBehaviour
                     // 4).
                     playerPos.x = 0;
 
-                    if (raycastHitLeft.collider)
+                    if (raycastHitLeft.collider && raycastHitLeft.collider.CompareTag("Ground"))
                     {
                         playerPos.y = raycastHitLeft.point.y + rayCastLength / 4;
                     }
@@ -398,13 +398,13 @@ public class PlayerJump : MonoBehaviour
             // every grounded frame.
             GameObject lastCakePieceJumpedOnTemp = lastCakePieceJumpedOn;
 
-            if (raycastHitLeft.collider)
+            if (raycastHitLeft.collider && raycastHitLeft.collider.CompareTag("Ground"))
             {
                 lastCakePieceJumpedOn = raycastHitLeft.collider.gameObject;
             }
             else
             {
-                // hitGround guarantees one of the rays hit, so the right ray has a collider here.
+                // hitGround guarantees one of the rays hit Ground, so the right ray did here.
                 lastCakePieceJumpedOn = raycastHitRight.collider.gameObject;
             }
 

@@ -26,7 +26,10 @@ public class ResetPlayerPos : MonoBehaviour
 
 		// Runs every frame to pin the Player's local position. The lookup repeats only while no
 		// Player is cached.
-		player.transform.localPosition = playerPosition;
+		if(player)
+		{
+			player.transform.localPosition = playerPosition;
+		}
 		
 	}
 	#endregion

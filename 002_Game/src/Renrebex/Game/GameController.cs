@@ -69,7 +69,7 @@ namespace Renrebex.Game
         
 
         /// <summary>
-        /// Returns null when the file is missing; the 2x2 size is only a placeholder, since
+        /// Returns null when the file is missing or not an image; the 2x2 size is only a placeholder, since
         /// LoadImage resizes the texture to the decoded image.
         /// </summary>
         static Texture2D LoadTexture(string filePath)
@@ -84,7 +84,10 @@ namespace Renrebex.Game
 
             var fileData = File.ReadAllBytes(filePath);
             var tex = new Texture2D(2, 2);
-            tex.LoadImage(fileData);
+            if (!tex.LoadImage(fileData))
+            {
+                return null;
+            }
 
             return tex;
         }

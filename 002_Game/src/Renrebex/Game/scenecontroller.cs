@@ -194,10 +194,7 @@ namespace Renrebex.Game
 						Main.NativeInterface.Application.AddEvent("complete", "video-offers", null, "double-coins");
 						GameManager.instance.DoubleLastRoundCoins();
 
-						if (!Application.platform.Equals(RuntimePlatform.IPhonePlayer))
-						{
-							GameManager.instance.doubleCoins = false;
-						}
+						GameManager.instance.doubleCoins = false;
 
 						DebugPrint.Print(">>> OnFullpageAdvertClosed after double coins");
 
