@@ -353,7 +353,8 @@ public class PlayerJump : MonoBehaviour
         bool hitCakeWallLeft = raycastHitSideLeft.collider && raycastHitSideLeft.collider.CompareTag("Ground");
         bool hitCakeWallRight = raycastHitSideRight.collider && raycastHitSideRight.collider.CompareTag("Ground");
 
-        bool hitGround = (raycastHitLeft.collider && raycastHitLeft.collider.CompareTag("Ground")) || (raycastHitRight.collider && raycastHitRight.collider.CompareTag("Ground"));
+        bool hitGroundLeft = raycastHitLeft.collider && raycastHitLeft.collider.CompareTag("Ground");
+        bool hitGround = hitGroundLeft || (raycastHitRight.collider && raycastHitRight.collider.CompareTag("Ground"));
 
         // A landing needs ground below and no cake touching either side; a side contact is a hit
         // instead.
@@ -382,7 +383,7 @@ public class PlayerJump : MonoBehaviour
                     // 4).
                     playerPos.x = 0;
 
-                    if (raycastHitLeft.collider && raycastHitLeft.collider.CompareTag("Ground"))
+                    if (hitGroundLeft)
                     {
                         playerPos.y = raycastHitLeft.point.y + rayCastLength / 4;
                     }
@@ -398,7 +399,7 @@ public class PlayerJump : MonoBehaviour
             // every grounded frame.
             GameObject lastCakePieceJumpedOnTemp = lastCakePieceJumpedOn;
 
-            if (raycastHitLeft.collider && raycastHitLeft.collider.CompareTag("Ground"))
+            if (hitGroundLeft)
             {
                 lastCakePieceJumpedOn = raycastHitLeft.collider.gameObject;
             }
