@@ -335,10 +335,7 @@ public class CakePiece : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// The parameter is the player object. It shadows the collider2D field.
-    /// </summary>
-    public void HitPlayer(GameObject collider2D)
+    public void HitPlayer(GameObject playerObj)
     {
         if (! powerUp.Equals(PowerUps.None) || destroying)
         {
@@ -347,7 +344,7 @@ public class CakePiece : MonoBehaviour
 
         DisablePhysics();
 
-        PlayerJump p = collider2D.GetComponent<PlayerJump>();
+        PlayerJump p = playerObj.GetComponent<PlayerJump>();
 
         // Hitting an invincible player uses up the invincibility instead of ending the run. The
         // spawner is reset, all moving pieces are cleared, and spawning resumes from the last
@@ -396,11 +393,11 @@ public class CakePiece : MonoBehaviour
                 p.SetSuperJump(false);
                 Singleton<Events>.Instance.GameplayStatus = GameplayStatus.Menu;
                 p.ShowHitEffect();
-                Rigidbody2D r = collider2D.GetComponent<Rigidbody2D>();
+                Rigidbody2D r = playerObj.GetComponent<Rigidbody2D>();
                 r.freezeRotation = false;
                 r.constraints = RigidbodyConstraints2D.None;
 
-                collider2D.GetComponent<Collider2D>().isTrigger = true;
+                playerObj.GetComponent<Collider2D>().isTrigger = true;
 
                 // The player is turned into a trigger with almost no gravity and given a sideways
                 // impulse of 1, away from the side the piece came from, so it drifts off the
@@ -410,7 +407,7 @@ public class CakePiece : MonoBehaviour
                 r.velocity = Vector2.zero;
                 r.AddForce((currentDirection.Equals(Direction.right) ? -1 : 1) * Vector2.right * 0.5f * 2f, ForceMode2D.Impulse);
                 p.SetMirrored(currentDirection.Equals(Direction.right));
-                collider2D.GetComponent<Animator>().SetTrigger("Hit");
+                playerObj.GetComponent<Animator>().SetTrigger("Hit");
                 // The second-chance screen receives this piece after a 0.2 s delay.
                 StartCoroutine(GameManager.instance.ShowSecondChanceScreen(gameObject, 0.2f));
                 p.pushed = true;

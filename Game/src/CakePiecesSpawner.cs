@@ -391,25 +391,25 @@ public class CakePiecesSpawner : MonoBehaviour
                 {
                     waitTime = 5;
 
-                    GameObject specialObjectPrefab = Instantiate(specialObjectInvincibilityObj, newPos, Quaternion.identity);
-                    CakePiece specialCakePiece = specialObjectPrefab.GetComponent<CakePiece>();
+                    GameObject specialObject = Instantiate(specialObjectInvincibilityObj, newPos, Quaternion.identity);
+                    CakePiece specialCakePiece = specialObject.GetComponent<CakePiece>();
 
                     specialCakePiece.currentDirection = randomCakeObj.GetComponent<CakePiece>().currentDirection;
                     specialCakePiece.powerUp = PowerUps.Invincibility;
                     specialCakePiece.speed = UnityEngine.Random.Range(GameManager.instance.gameData.invincibilitySpeedMin, GameManager.instance.gameData.invincibilitySpeedMax);
-                    specialObjectPrefab.transform.SetParent(powerUpsContainer);
+                    specialObject.transform.SetParent(powerUpsContainer);
 
                     specialCakePiece.spawnedNumber = spawnedCounter;
                 }
                 else
                 {
-                    GameObject specialObjectPrefab = Instantiate(specialObjectSuperJumpObj, newPos, Quaternion.identity);
-                    CakePiece specialCakePiece = specialObjectPrefab.GetComponent<CakePiece>();
+                    GameObject specialObject = Instantiate(specialObjectSuperJumpObj, newPos, Quaternion.identity);
+                    CakePiece specialCakePiece = specialObject.GetComponent<CakePiece>();
 
                     specialCakePiece.currentDirection = randomCakeObj.GetComponent<CakePiece>().currentDirection;
                     specialCakePiece.powerUp = PowerUps.SuperJump;
                     specialCakePiece.speed = UnityEngine.Random.Range(GameManager.instance.gameData.superJumpSpeedMin, GameManager.instance.gameData.superJumpSpeedMax);
-                    specialObjectPrefab.transform.SetParent(powerUpsContainer);
+                    specialObject.transform.SetParent(powerUpsContainer);
 
                     specialCakePiece.spawnedNumber = spawnedCounter;
                 }
@@ -430,11 +430,11 @@ public class CakePiecesSpawner : MonoBehaviour
                 int sorting = activated;
                 poolCakePiecesList[0].transform.Find("Cake").GetComponent<SpriteRenderer>().sortingOrder = sorting;
 
-                int temp = GameManager.instance.currentDifficulty;
+                int previousDifficulty = GameManager.instance.currentDifficulty;
                 // A change in difficulty restarts the direction sequence so the new difficulty's
                 // pattern begins at its first entry.
                 GameManager.instance.currentDifficulty = CalculateDifficulty(GameManager.instance.currentDifficulty, spawnedCounter);
-                if (temp != GameManager.instance.currentDifficulty)
+                if (previousDifficulty != GameManager.instance.currentDifficulty)
                 {
                     currentSequence = 0;
                     currentSequenceDirection = 0;
@@ -449,15 +449,15 @@ public class CakePiecesSpawner : MonoBehaviour
             float delayTemp = 0;
             if (lastSpawnedCakePieceObj != null)
             {
-                float lastSpawnedCakeSpeed = Mathf.Abs(lastSpawnedCakePieceObj.transform.localPosition.x);
+                float lastSpawnedCakeDistance = Mathf.Abs(lastSpawnedCakePieceObj.transform.localPosition.x);
 
                 // The delay is how long the last piece takes to cover its distance from the
                 // container's x origin, plus 0.1 s. The speed is clamped to at least 1 to avoid
                 // dividing by zero; for example, an x of 3 and a speed of 2 give 1.6 s.
-                float lastSpawnedCakeTime = lastSpawnedCakeSpeed / (Mathf.Clamp(lastSpawnedCakePieceObj.GetComponent<CakePiece>().speed, 1, Mathf.Infinity));
-                float tresholdDelta = 0.1f;
+                float lastSpawnedCakeTime = lastSpawnedCakeDistance / (Mathf.Clamp(lastSpawnedCakePieceObj.GetComponent<CakePiece>().speed, 1, Mathf.Infinity));
+                float thresholdDelta = 0.1f;
 
-                delayTemp = Mathf.Clamp(lastSpawnedCakeTime + tresholdDelta, 0.1f, Mathf.Infinity);
+                delayTemp = Mathf.Clamp(lastSpawnedCakeTime + thresholdDelta, 0.1f, Mathf.Infinity);
             }
 
             yield return new WaitForSeconds(delayTemp);

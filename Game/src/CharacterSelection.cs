@@ -77,7 +77,7 @@ public class CharacterSelection : MonoBehaviour
 
     void ReloadList(bool init = false)
     {
-        CharacterToggle toogle = null;
+        CharacterToggle selectedToggle = null;
         CharacterToggle targetToggle = null;
 
         int k = -1;
@@ -122,7 +122,7 @@ public class CharacterSelection : MonoBehaviour
 
                 if (i.Equals(selectedCharacter) && j.Equals(selectedCloth))
                 {
-                    toogle = targetToggle;
+                    selectedToggle = targetToggle;
                 }
             }
 
@@ -130,9 +130,9 @@ public class CharacterSelection : MonoBehaviour
 
         // The selected toggle is activated only on the first build; a reload only refreshes the
         // unlock and notification states.
-        if (init && toogle)
+        if (init && selectedToggle)
         {
-            toogle.SetActive();
+            selectedToggle.SetActive();
         }
     }
 

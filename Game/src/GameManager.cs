@@ -622,14 +622,14 @@ public class GameManager : MonoBehaviour {
                 // are missing or anything other than "1" read as locked. Example: "1,0,1," unlocks
                 // items 0 and 2. An empty string splits to a single empty entry, so everything
                 // reads as locked.
-                string balance = PlayerPrefs.GetString(Application.productName + "_" +
+                string clothesString = PlayerPrefs.GetString(Application.productName + "_" +
                                                        unlockedCharacters[i].name + "_Clothes",
                     string.Empty);
-                string[] retAr = balance.Split(',');
+                string[] flags = clothesString.Split(',');
 
                 for (int j = 0; j < unlockedCharacters[i].availableClothes.Count; j++)
                 {
-                    unlockedCharacters[i].availableClothes[j].unlocked = retAr.Length > j && retAr[j].Equals("1") ? true : false;
+                    unlockedCharacters[i].availableClothes[j].unlocked = flags.Length > j && flags[j].Equals("1") ? true : false;
                 }
             }
         }
@@ -640,20 +640,20 @@ public class GameManager : MonoBehaviour {
      */
     public void GetUnlockedClothesPerCharacter(int characterId)
     {
-        string balance = PlayerPrefs.GetString(
+        string clothesString = PlayerPrefs.GetString(
             Application.productName + "_" + unlockedCharacters[characterId].name + "_Clothes", string.Empty);
-        string[] retAr = balance.Split(',');
+        string[] flags = clothesString.Split(',');
 
         for (int j = 0; j < unlockedCharacters[characterId].availableClothes.Count; j++)
         {
             bool unlocked = false;
-            if (retAr.Length <= j)
+            if (flags.Length <= j)
             {
                 unlocked = false;
             }
             else
             {
-                unlocked = retAr[j].Equals("1") ? true : false;
+                unlocked = flags[j].Equals("1") ? true : false;
             }
 
             unlockedCharacters[characterId].availableClothes[j].unlocked = unlocked;
@@ -666,18 +666,18 @@ public class GameManager : MonoBehaviour {
     public void SetUnlockedClothesPerCharacterFromString(int characterId, string clothesString)
     {
         // A null string would throw on Split. Entries past the end of the string read as locked.
-        string[] retAr = clothesString.Split(',');
+        string[] flags = clothesString.Split(',');
 
         for (int j = 0; j < unlockedCharacters[characterId].availableClothes.Count; j++)
         {
             bool unlocked = false;
-            if (retAr.Length <= j)
+            if (flags.Length <= j)
             {
                 unlocked = false;
             }
             else
             {
-                unlocked = retAr[j].Equals("1") ? true : false;
+                unlocked = flags[j].Equals("1") ? true : false;
             }
 
             unlockedCharacters[characterId].availableClothes[j].unlocked = unlocked;
@@ -720,18 +720,18 @@ public class GameManager : MonoBehaviour {
                 // flags stay as they were.
                 if (i == characterId && unlockedCharacters[i].unlocked)
                 {
-                    string balance = string.Empty;
+                    string clothesString = string.Empty;
                     for (int j = 0; j < unlockedCharacters[i].availableClothes.Count; j++)
                     {
                         // Example: unlocked, locked, unlocked builds "1,0,1,". The readers split
                         // on commas, and the trailing empty entry lies past the clothes count.
-                        balance += (unlockedCharacters[i].availableClothes[j].unlocked == true ? "1" : "0") + ",";
+                        clothesString += (unlockedCharacters[i].availableClothes[j].unlocked == true ? "1" : "0") + ",";
                     }
 
-                    balance.Trim(',');
+                    clothesString.Trim(',');
 
                     PlayerPrefs.SetString(
-                        Application.productName + "_" + unlockedCharacters[i].name + "_Clothes", balance);
+                        Application.productName + "_" + unlockedCharacters[i].name + "_Clothes", clothesString);
                 }
             }
         }
@@ -747,15 +747,15 @@ public class GameManager : MonoBehaviour {
         {
             if (i == characterId && unlockedCharacters[i].unlocked)
             {
-                string balance = string.Empty;
+                string clothesString = string.Empty;
                 for (int j = 0; j < unlockedCharacters[i].availableClothes.Count; j++)
                 {
-                    balance += (unlockedCharacters[i].availableClothes[j].unlocked == true ? "1" : "0") + ",";
+                    clothesString += (unlockedCharacters[i].availableClothes[j].unlocked == true ? "1" : "0") + ",";
                 }
 
-                balance.Trim(',');
+                clothesString.Trim(',');
 
-                return balance;
+                return clothesString;
             }
         }
 
@@ -774,18 +774,18 @@ public class GameManager : MonoBehaviour {
 
         // Uses the same comma-separated "1"/"0" format as the clothes, indexed by position in
         // unlockedBackgrounds.
-        string balance = PlayerPrefs.GetString(Application.productName + "_Backgrounds", string.Empty);
-        string[] retAr = balance.Split(',');
+        string backgroundsString = PlayerPrefs.GetString(Application.productName + "_Backgrounds", string.Empty);
+        string[] flags = backgroundsString.Split(',');
         for (int i = 0; i < unlockedBackgrounds.Count; i++)
         {
             bool unlocked = false;
-            if (retAr.Length <= i)
+            if (flags.Length <= i)
             {
                 unlocked = false;
             }
             else
             {
-                unlocked = retAr[i].Equals("1") ? true : false;
+                unlocked = flags[i].Equals("1") ? true : false;
             }
 
             unlockedBackgrounds[i].unlocked = unlocked;
@@ -797,17 +797,17 @@ public class GameManager : MonoBehaviour {
      */
     public void SetUnlockedBackgroundsFromString(string backgroundsString)
     {
-        string[] retAr = backgroundsString.Split(',');
+        string[] flags = backgroundsString.Split(',');
         for (int i = 0; i < unlockedBackgrounds.Count; i++)
         {
             bool unlocked = false;
-            if (retAr.Length <= i)
+            if (flags.Length <= i)
             {
                 unlocked = false;
             }
             else
             {
-                unlocked = retAr[i].Equals("1") ? true : false;
+                unlocked = flags[i].Equals("1") ? true : false;
             }
 
             unlockedBackgrounds[i].unlocked = unlocked;
@@ -821,14 +821,14 @@ public class GameManager : MonoBehaviour {
     {
         // Builds the string that SetUnlockedBackgroundsFromString parses, with the same order and
         // format.
-        string backgroudsString = string.Empty;
+        string backgroundsString = string.Empty;
         for (int i = 0; i < unlockedBackgrounds.Count; i++)
         {
-            backgroudsString += (unlockedBackgrounds[i].unlocked == true ? "1" : "0") + ",";
+            backgroundsString += (unlockedBackgrounds[i].unlocked == true ? "1" : "0") + ",";
         }
 
-        backgroudsString.Trim(',');
-        return backgroudsString;
+        backgroundsString.Trim(',');
+        return backgroundsString;
     }
 
     /**
@@ -841,15 +841,15 @@ public class GameManager : MonoBehaviour {
             return;
         }
 
-        string balance = string.Empty;
+        string backgroundsString = string.Empty;
         for (int i = 0; i < unlockedBackgrounds.Count; i++)
         {
-            balance += (unlockedBackgrounds[i].unlocked == true ? "1" : "0") + ",";
+            backgroundsString += (unlockedBackgrounds[i].unlocked == true ? "1" : "0") + ",";
         }
 
-        balance.Trim(',');
+        backgroundsString.Trim(',');
 
-        PlayerPrefs.SetString(Application.productName + "_Backgrounds", balance);
+        PlayerPrefs.SetString(Application.productName + "_Backgrounds", backgroundsString);
     }
 
     /**

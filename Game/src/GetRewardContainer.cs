@@ -211,7 +211,7 @@ public class GetRewardContainer : MonoBehaviour
         // The list is a new copy, but the Reward objects are shared with
         // GameManager.instance.availableRewards, so the probability writes below change them too.
         var availableRewards = new List<Reward>(GameManager.instance.availableRewards);
-        var filteredReadProbabilityIndex = new List<int>();
+        var filteredRewardIndexes = new List<int>();
 
         for (int i = 0; i < availableRewards.Count; i++)
         {
@@ -221,29 +221,29 @@ public class GetRewardContainer : MonoBehaviour
                 if (!AlreadyReceivedReward(reward))
                 {
                     // Stores indexes into availableRewards, not the rewards themselves.
-                    filteredReadProbabilityIndex.Add(i);
+                    filteredRewardIndexes.Add(i);
                 }
             }
         }
 
-        if (filteredReadProbabilityIndex.Count == 0)
+        if (filteredRewardIndexes.Count == 0)
         {
             // When nothing is eligible, an index from 25 upward is used, so availableRewards must
             // be long enough to hold these entries.
-            filteredReadProbabilityIndex.Add(25 + RandomGenerator.Instance.Next(0, 3));
+            filteredRewardIndexes.Add(25 + RandomGenerator.Instance.Next(0, 3));
         }
 
         List<Reward> orderedRewards = new List<Reward>();
         var totalProbability = 0f;
-        for (int i = 0; i < filteredReadProbabilityIndex.Count; i++)
+        for (int i = 0; i < filteredRewardIndexes.Count; i++)
         {
             // Running total of the type weights, e.g. weights 0.1, 0.3 and 0.6 store 0.1, 0.4 and
             // 1.0, with a total of 1.0.
-            availableRewards[filteredReadProbabilityIndex[i]].probability = GetProbabilityBasedOnType(availableRewards[filteredReadProbabilityIndex[i]].rewardType);
-            totalProbability += availableRewards[filteredReadProbabilityIndex[i]].probability;
-            availableRewards[filteredReadProbabilityIndex[i]].probability = totalProbability;
+            availableRewards[filteredRewardIndexes[i]].probability = GetProbabilityBasedOnType(availableRewards[filteredRewardIndexes[i]].rewardType);
+            totalProbability += availableRewards[filteredRewardIndexes[i]].probability;
+            availableRewards[filteredRewardIndexes[i]].probability = totalProbability;
             
-            orderedRewards.Add(availableRewards[filteredReadProbabilityIndex[i]]);
+            orderedRewards.Add(availableRewards[filteredRewardIndexes[i]]);
         }
 
         orderedRewards.OrderBy(x => x.probability);
@@ -253,15 +253,15 @@ public class GetRewardContainer : MonoBehaviour
         rewardTypeProbability = UnityEngine.Random.Range(0f, totalProbability);
         for (int i = 0; i < orderedRewards.Count; i++)
         {
-            if (rewardTypeProbability < availableRewards[filteredReadProbabilityIndex[i]].probability)
+            if (rewardTypeProbability < availableRewards[filteredRewardIndexes[i]].probability)
             {
-                return availableRewards[filteredReadProbabilityIndex[i]];
+                return availableRewards[filteredRewardIndexes[i]];
             }
         }
 
         // Reached only when the draw is not below the last total, e.g. a draw exactly equal to the
         // total, or a total of 0. A uniform pick is then made.
-        return availableRewards[filteredReadProbabilityIndex[RandomGenerator.Instance.Next(0, filteredReadProbabilityIndex.Count)]];
+        return availableRewards[filteredRewardIndexes[RandomGenerator.Instance.Next(0, filteredRewardIndexes.Count)]];
     }
     
     /// <summary>
