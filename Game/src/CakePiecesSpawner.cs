@@ -177,22 +177,19 @@ public class CakePiecesSpawner : MonoBehaviour
     private float GetSpawnerTimeout(int difficulty)
     {
         int last = Mathf.Clamp(difficulty - 1, 0, GameManager.instance.gameData.difficultiesList.Count - 1);
-        float timer = GameManager.instance.gameData.difficultiesList[last].spawnTimerCake;
-        return timer;
+        return GameManager.instance.gameData.difficultiesList[last].spawnTimerCake;
     }
 
     private float GetSpawnChancePowerUp(int difficulty)
     {
         int last = Mathf.Clamp(difficulty - 1, 0, GameManager.instance.gameData.difficultiesList.Count - 1);
-        float chance = GameManager.instance.gameData.difficultiesList[last].spawnChancePowerUps;
-        return chance;
+        return GameManager.instance.gameData.difficultiesList[last].spawnChancePowerUps;
     }
 
     private float GetHelmetRocketRatio(int difficulty)
     {
         int last = Mathf.Clamp(difficulty - 1, 0, GameManager.instance.gameData.difficultiesList.Count - 1);
-        float ratio = GameManager.instance.gameData.difficultiesList[last].HelmetVsRocketRatio;
-        return ratio;
+        return GameManager.instance.gameData.difficultiesList[last].HelmetVsRocketRatio;
     }
 
     private int CalculateDifficulty(int currentDifficulty, int currentScore)
@@ -324,8 +321,7 @@ public class CakePiecesSpawner : MonoBehaviour
                     {
                         if (cakesSpawned[i] != null)
                         {
-                            var go = cakesSpawned[i];
-                            Destroy(go);
+                            Destroy(cakesSpawned[i]);
                             cakesSpawned.RemoveAt(i);
                         }
                     }
@@ -427,8 +423,7 @@ public class CakePiecesSpawner : MonoBehaviour
                 // -------------- NORMAL OBJECT SPAWN -------------- //
                 activated++;
                 lastSpawnedCakePieceObj = poolCakePiecesList[0];
-                int sorting = activated;
-                poolCakePiecesList[0].transform.Find("Cake").GetComponent<SpriteRenderer>().sortingOrder = sorting;
+                poolCakePiecesList[0].transform.Find("Cake").GetComponent<SpriteRenderer>().sortingOrder = activated;
 
                 int previousDifficulty = GameManager.instance.currentDifficulty;
                 // A change in difficulty restarts the direction sequence so the new difficulty's
@@ -540,8 +535,7 @@ public class CakePiecesSpawner : MonoBehaviour
             activated++;
             lastSpawnedCakePieceObj = poolCakePiecesList[0];
             CakePiece currentCakePiece = poolCakePiecesList[0].GetComponent<CakePiece>();
-            int sorting = activated;
-            poolCakePiecesList[0].transform.Find("Cake").GetComponent<SpriteRenderer>().sortingOrder = sorting;
+            poolCakePiecesList[0].transform.Find("Cake").GetComponent<SpriteRenderer>().sortingOrder = activated;
             currentCakePiece.speed = cakeSpeedDuringsuperJump;
             currentCakePiece.useMultiplierSpeed = false;
             currentCakePiece.pieceAge = Time.time;

@@ -84,7 +84,7 @@ public class Capsule : MonoBehaviour
 		// only with a loaded rewarded video or in the editor.
 		if(currentClicks > 5 && GameManager.instance.rewardsObtainedCounter >= 5)
 		{
-			if((bool)Renrebex.Game.Main.NativeInterface &&
+			if(Renrebex.Game.Main.NativeInterface &&
 				Renrebex.Game.Main.NativeInterface.Video.IsRewardedVideoLoaded() ||
 				Application.isEditor)
 			{

@@ -82,9 +82,7 @@ public static class GameUserData
     {
         UserData userData = new UserData();
 
-        string json = JsonUtility.ToJson(userData);
-
-        return json;
+        return JsonUtility.ToJson(userData);
     }
 
     public static void SetUserDataFromJson(string userDataJson)
@@ -177,16 +175,14 @@ public static class GameUserData
     {
         // A fresh snapshot is built on every save, so the committed JSON reflects the current
         // GameManager values.
-        string userDataJson = CreateUserDataJson();
-        CommitUserState(userDataJson);
+        CommitUserState(CreateUserDataJson());
         // Sync runs only after the commit has been handed over.
         SyncUserState();
     }
 
     public static void OnlyCommitUserData()
     {
-        string userDataJson = CreateUserDataJson();
-        CommitUserState(userDataJson);
+        CommitUserState(CreateUserDataJson());
     }
 
     public static void OnlySyncUserData()

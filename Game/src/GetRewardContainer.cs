@@ -79,8 +79,7 @@ public class GetRewardContainer : MonoBehaviour
             GetRandomReward();
             // The Animator is looked up exactly three parents above this object, so moving this
             // object in the hierarchy breaks the lookup.
-            var animator = this.transform.parent.parent.parent.GetComponent<Animator>();
-            animator.Play("Buy");
+            this.transform.parent.parent.parent.GetComponent<Animator>().Play("Buy");
             Capsule.FireReset();
         }
         else

@@ -373,10 +373,6 @@ public class PlayerJump : MonoBehaviour
                 {
                     _rigidbody2D.gravityScale = 0;
                     _rigidbody2D.velocity = Vector2.zero;
-                    var vel = _rigidbody2D.velocity;
-                    vel.x = 0;
-                    vel.y = 0;
-                    _rigidbody2D.velocity = vel;
 
                     var playerPos = transform.position;
                     // The player stands on x = 0. The y below is the hit point plus 0.0225 (0.09 /

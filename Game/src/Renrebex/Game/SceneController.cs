@@ -70,8 +70,7 @@ namespace Renrebex.Game
 			// On iPhone the payload is ignored and the state is read locally instead.
 			if (Application.platform.Equals(RuntimePlatform.IPhonePlayer))
 			{
-				var jsonString = GameUserData.ReadUserState();
-				GameUserData.SetUserDataFromJson(jsonString);
+				GameUserData.SetUserDataFromJson(GameUserData.ReadUserState());
 			}
 			else
 			{
