@@ -358,7 +358,7 @@ public class CakePiecesSpawner : MonoBehaviour
                 // The power-up roll is a whole number from 1 to 100, compared with the chance as a
                 // percentage. Until the timeout has passed, the previous value of
                 // spawnSpecialObject is kept.
-                spawnSpecialObject = RandomGenerator.Instance.Next(1, 101) <= GetSpawnChancePowerUp(GameManager.instance.currentDifficulty) ? true : false;
+                spawnSpecialObject = RandomGenerator.Instance.Next(1, 101) <= GetSpawnChancePowerUp(GameManager.instance.currentDifficulty);
             }
             if (spawnSpecialObject || forceSpawnSpecialObject)
             {

@@ -381,7 +381,7 @@ public class GameManager : MonoBehaviour {
 
         // A stored "_IAP" value of 1 means remove-ads was bought, so the button and banner stay
         // hidden.
-        showRemoveAdsIAPButton = PlayerPrefs.GetInt(Application.productName + "_IAP", 0) == 1 ? false : true;
+        showRemoveAdsIAPButton = PlayerPrefs.GetInt(Application.productName + "_IAP", 0) != 1;
         // When a purchase is possible on this device, both buttons are hidden here and the prices
         // are requested from the SDK.
         if (showRemoveAdsIAPButton && (Application.isEditor || Main.NativeInterface))
@@ -417,8 +417,7 @@ public class GameManager : MonoBehaviour {
 
         // The tutorial counts as shown once its flag was stored or any high score exists. The
         // result is written back for later launches.
-        tutorialShowned = PlayerPrefs.GetInt($"{Application.productName}_TutorialShowned", 0) == 1 || highScore > 0
-            ? true : false;
+        tutorialShowned = PlayerPrefs.GetInt($"{Application.productName}_TutorialShowned", 0) == 1 || highScore > 0;
         PlayerPrefs.SetInt($"{Application.productName}_TutorialShowned", tutorialShowned ? 1 : 0);
 
         if (tutorialShowned)
@@ -499,7 +498,7 @@ public class GameManager : MonoBehaviour {
         else
         {
             DebugPrint.Print(">>> Init Game Data...");
-            gameStarted = PlayerPrefs.GetInt(Application.productName + "_gamestarted") == 1 ? true : false;
+            gameStarted = PlayerPrefs.GetInt(Application.productName + "_gamestarted") == 1;
 
             if (gameStarted)
             {
@@ -586,9 +585,7 @@ public class GameManager : MonoBehaviour {
                 // The key is productName_<name>Char, and any stored value above 0 counts as
                 // unlocked.
                 unlockedCharacters[i].unlocked = PlayerPrefs.GetInt(Application.productName + "_" +
-                                                                    unlockedCharacters[i].name + "Char", 0) > 0
-                    ? true
-                    : false;
+                                                                    unlockedCharacters[i].name + "Char", 0) > 0;
                 GetUnlockedClothesPerCharacter(i);
             }
         }
@@ -629,7 +626,7 @@ public class GameManager : MonoBehaviour {
 
                 for (int j = 0; j < unlockedCharacters[i].availableClothes.Count; j++)
                 {
-                    unlockedCharacters[i].availableClothes[j].unlocked = flags.Length > j && flags[j].Equals("1") ? true : false;
+                    unlockedCharacters[i].availableClothes[j].unlocked = flags.Length > j && flags[j].Equals("1");
                 }
             }
         }
@@ -653,7 +650,7 @@ public class GameManager : MonoBehaviour {
             }
             else
             {
-                unlocked = flags[j].Equals("1") ? true : false;
+                unlocked = flags[j].Equals("1");
             }
 
             unlockedCharacters[characterId].availableClothes[j].unlocked = unlocked;
@@ -677,7 +674,7 @@ public class GameManager : MonoBehaviour {
             }
             else
             {
-                unlocked = flags[j].Equals("1") ? true : false;
+                unlocked = flags[j].Equals("1");
             }
 
             unlockedCharacters[characterId].availableClothes[j].unlocked = unlocked;
@@ -725,7 +722,7 @@ public class GameManager : MonoBehaviour {
                     {
                         // Example: unlocked, locked, unlocked builds "1,0,1,". The readers split
                         // on commas, and the trailing empty entry lies past the clothes count.
-                        clothesString += (unlockedCharacters[i].availableClothes[j].unlocked == true ? "1" : "0") + ",";
+                        clothesString += (unlockedCharacters[i].availableClothes[j].unlocked ? "1" : "0") + ",";
                     }
 
                     clothesString.Trim(',');
@@ -750,7 +747,7 @@ public class GameManager : MonoBehaviour {
                 string clothesString = string.Empty;
                 for (int j = 0; j < unlockedCharacters[i].availableClothes.Count; j++)
                 {
-                    clothesString += (unlockedCharacters[i].availableClothes[j].unlocked == true ? "1" : "0") + ",";
+                    clothesString += (unlockedCharacters[i].availableClothes[j].unlocked ? "1" : "0") + ",";
                 }
 
                 clothesString.Trim(',');
@@ -785,7 +782,7 @@ public class GameManager : MonoBehaviour {
             }
             else
             {
-                unlocked = flags[i].Equals("1") ? true : false;
+                unlocked = flags[i].Equals("1");
             }
 
             unlockedBackgrounds[i].unlocked = unlocked;
@@ -807,7 +804,7 @@ public class GameManager : MonoBehaviour {
             }
             else
             {
-                unlocked = flags[i].Equals("1") ? true : false;
+                unlocked = flags[i].Equals("1");
             }
 
             unlockedBackgrounds[i].unlocked = unlocked;
@@ -824,7 +821,7 @@ public class GameManager : MonoBehaviour {
         string backgroundsString = string.Empty;
         for (int i = 0; i < unlockedBackgrounds.Count; i++)
         {
-            backgroundsString += (unlockedBackgrounds[i].unlocked == true ? "1" : "0") + ",";
+            backgroundsString += (unlockedBackgrounds[i].unlocked ? "1" : "0") + ",";
         }
 
         backgroundsString.Trim(',');
@@ -844,7 +841,7 @@ public class GameManager : MonoBehaviour {
         string backgroundsString = string.Empty;
         for (int i = 0; i < unlockedBackgrounds.Count; i++)
         {
-            backgroundsString += (unlockedBackgrounds[i].unlocked == true ? "1" : "0") + ",";
+            backgroundsString += (unlockedBackgrounds[i].unlocked ? "1" : "0") + ",";
         }
 
         backgroundsString.Trim(',');
@@ -1175,11 +1172,11 @@ public class GameManager : MonoBehaviour {
         switch (powerUpType)
         {
             case PowerUps.SuperJump:
-                return rocketPowerUpCount > 0 ? true : false;
+                return rocketPowerUpCount > 0;
             case PowerUps.Invincibility:
-                return helmetPowerUpCount > 0 ? true : false;
+                return helmetPowerUpCount > 0;
             case PowerUps.DoubleCoins:
-                return doubleCoinsPowerUpCount > 0 ? true : false;
+                return doubleCoinsPowerUpCount > 0;
         }
 
         return false;

@@ -104,11 +104,11 @@ public static class GameUserData
         GameManager.instance.doubleCoinsPowerUpCount = userData.doubleCoinsPowerupCounter;
 
         // Only a stored value of exactly 1 unlocks a character; any other value locks it.
-        GameManager.instance.unlockedCharacters[0].unlocked = userData.uckTom == 1 ? true : false;
-        GameManager.instance.unlockedCharacters[1].unlocked = userData.uckAngela == 1 ? true : false;
-        GameManager.instance.unlockedCharacters[2].unlocked = userData.uckBen == 1 ? true : false;
-        GameManager.instance.unlockedCharacters[3].unlocked = userData.uckHank == 1 ? true : false;
-        GameManager.instance.unlockedCharacters[4].unlocked = userData.uckGinger == 1 ? true : false;
+        GameManager.instance.unlockedCharacters[0].unlocked = userData.uckTom == 1;
+        GameManager.instance.unlockedCharacters[1].unlocked = userData.uckAngela == 1;
+        GameManager.instance.unlockedCharacters[2].unlocked = userData.uckBen == 1;
+        GameManager.instance.unlockedCharacters[3].unlocked = userData.uckHank == 1;
+        GameManager.instance.unlockedCharacters[4].unlocked = userData.uckGinger == 1;
 
         // Character indices 0-4 must match the ones used when saving, or outfits land on the wrong
         // character.

@@ -400,7 +400,7 @@ public class GetRewardContainer : MonoBehaviour
     private void UnlockClothes(int characterId, int clothId)
     {
         // An outfit that is already unlocked returns early, so no duplicate notification is added.
-        if (GameManager.instance.unlockedCharacters[characterId].availableClothes[clothId].unlocked == true)
+        if (GameManager.instance.unlockedCharacters[characterId].availableClothes[clothId].unlocked)
         {
             return;
         }

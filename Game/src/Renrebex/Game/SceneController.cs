@@ -83,9 +83,7 @@ namespace Renrebex.Game
 			// True if the saved flag is 1 or any high score exists. For example, flag 0 with high
 			// score 12 gives true.
 			GameManager.instance.tutorialShowned = PlayerPrefs.GetInt(Application.productName + "_TutorialShowned",
-			                                                          0) == 1 || GameManager.instance.highScore > 0
-				? true
-				: false;
+			                                                          0) == 1 || GameManager.instance.highScore > 0;
 			// Writes the result back, so a tutorial inferred from the high score stays marked.
 			PlayerPrefs.SetInt(Application.productName + "_TutorialShowned", GameManager.instance.tutorialShowned ? 1 : 0);
 
