@@ -278,7 +278,7 @@ public class CakePiecesSpawner : MonoBehaviour
             yield break;
         }
 
-        yield return new WaitForSeconds(2);
+        yield return new WaitForSeconds(delay);
 
         noDelayOnSpawner = false;
         while (spawn && Singleton<Events>.Instance.GameplayStatus.Equals(GameplayStatus.Game))

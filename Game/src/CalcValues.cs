@@ -58,7 +58,7 @@ public class CalcValues : MonoBehaviour
     /// </summary>
     private float GetTimeToLand(CakePiece piece)
     {
-        float gravity = 9.81f * _playerJump.gravityScale;
+        float gravity = -Physics2D.gravity.y * _playerJump.gravityScale;
         float riseTime = _playerJump.liftOff / gravity;
         float jumpTop = _playerJump.liftOff * _playerJump.liftOff / (2f * gravity);
 

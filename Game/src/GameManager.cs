@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour {
     public TextMeshProUGUI coinsRewardLayer;
     public Text coinsPerRoundText;
 
-    private int _currentCoins = 20;
+    private int _currentCoins = Config.StartCoins;
 
     /// <summary>
     /// Every assignment refreshes the label and the gumball notifier, and in PlayerPrefs mode it
@@ -369,7 +369,7 @@ public class GameManager : MonoBehaviour {
             // When nothing is stored, the player starts with 20 coins. At this point the notifier
             // still compares against the default gumball cost, because the stored cost is loaded
             // at the end of Init.
-            currentCoins = PlayerPrefs.GetInt(Application.productName + "_Coins", 20);
+            currentCoins = PlayerPrefs.GetInt(Application.productName + "_Coins", Config.StartCoins);
         }
 
         secondChance = false;

@@ -10,7 +10,7 @@ public static class GameUserData
         [SerializeField]
         public int l;
         [SerializeField]
-        public int c = 20;
+        public int c = Config.StartCoins;
         [SerializeField]
         public int rocketPowerupCounter;
         [SerializeField]
