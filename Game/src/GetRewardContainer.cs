@@ -13,7 +13,7 @@ using System;
 public class GetRewardContainer : MonoBehaviour
 {
 
-    public UnityEngine.UI.Image rewardIcon;
+    public Image rewardIcon;
     public SkeletonGraphic skeletonGraphic;
     public Image GumBallOneImage;
     public Image GumBallTwoImage;
@@ -51,13 +51,13 @@ public class GetRewardContainer : MonoBehaviour
                 {
                     // Random.Range with ints excludes the maximum, so the clip name ends in
                     // "Happy01" to "Happy04", e.g. name + "Happy0" + 3 gives "...Happy03".
-                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), TinyRoar.Framework.SoundManager.SoundType.Soundeffect);
+                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), SoundManager.SoundType.Soundeffect);
                 }
                 break;
             case RewardType.Clothes:
                 if (SoundManager.Instance.AllowSoundeffect)
                 {
-                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), TinyRoar.Framework.SoundManager.SoundType.Soundeffect);
+                    SoundManager.Instance.Play(GameManager.instance.GetCharacterName((int)currentReward.characterId) + "Happy0" + UnityEngine.Random.Range(1, 5), SoundManager.SoundType.Soundeffect);
                 }
                 break;
             case RewardType.Background:
